@@ -33,7 +33,7 @@ public static class Utils {
         }
     }
     
-    public static GameObject getChildGameObject(Transform fromTransform, string withName, bool includeInactive)
+    public static GameObject getChildGameObject(this Transform fromTransform, string withName, bool includeInactive = true)
     {
         Transform[] ts = fromTransform.GetComponentsInChildren<Transform>(includeInactive);
         foreach (Transform t in ts) if (t.gameObject.name == withName) return t.gameObject;

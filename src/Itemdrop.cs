@@ -1,0 +1,6 @@
+public class Itemdrop
+{
+    public float rollUnder;
+    public string name;
+    public string message;
+}

@@ -1,0 +1,6 @@
+public class lootParam
+{
+    public float min;
+    public float max;
+    public float chance;
+}

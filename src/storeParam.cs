@@ -1,0 +1,8 @@
+/// <summary>
+/// type is "g" (goods), "w" (weapons) or "a" (ammunition).
+/// </summary>
+public class storeParam
+{
+    public string store;
+    public string type;
+}

@@ -1,0 +1,5 @@
+public class tileParam
+{
+    public string scene;
+    public string label;
+}
