@@ -87,6 +87,7 @@ public static class Program
         Vector3 sp = cam != null ? cam.WorldToScreenPoint(go.transform.position) : new Vector3(360, 640, 0);
         SetTouch(go, new Vector2(sp.x, sp.y));
         Tap(go, true, true);
+        Step();   // a tap takes a frame
     }
 
     // The first object of that name, active or not, so that an inactive one is refused by name.
