@@ -44,7 +44,7 @@ public class Shop : MonoBehaviour {
         string str = obj.GetComponentInChildren<UILabel>().text.Replace("x ", string.Empty);
         int num = int.Parse(str);
         //gold is enough, tranform
-        if (GameManager.Instance.getGame("goldnum") >= 0)
+        if (GameManager.Instance.getGame("goldnum") + num >= 0)
         {
             // num is added to "goldnum" as read, so the label's sign decides whether crystals are
             // spent or gained.

@@ -10,7 +10,7 @@ namespace UnityEngine
         public static Action<string, string> OnCall;
         public static string BillingAnswer;
 
-        static int pending;
+        static int pending, due;
         static readonly Action updater = Answer;
 
         public static void Send(string type, string value)
@@ -24,11 +24,13 @@ namespace UnityEngine
 
         static void Answer()
         {
-            for (; pending > 0; pending--)
+            for (; due > 0; due--)
             {
                 GameObject gm = GameObject.Find("GameManager");
                 if (gm != null) gm.SendMessage("FromNative", BillingAnswer ?? "BILLING|error");
             }
+            due = pending;   // asked in this frame: answered in the next
+            pending = 0;
         }
     }
 }

@@ -1,15 +1,26 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Text.Json;
+using UnityEngine;
 
 // Runs the host (example/) as a player does: typed commands in, printed screen out.
 public static class HostRun
 {
-    public static string NewSave(Dictionary<string, object> values = null)
+    // A save written through the PlayerPrefs stand-in: ints as ints, strings as they are, the rest as JSON;
+    // the keys in `encrypted` go through EncryptedPlayerPrefs as the game writes them.
+    public static string NewSave(Dictionary<string, object> values = null, Dictionary<string, object> encrypted = null)
     {
         string path = Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName() + ".json");
-        File.WriteAllText(path, JsonSerializer.Serialize(values ?? new Dictionary<string, object>()));
+        System.Environment.SetEnvironmentVariable("PREFS_FILE", path);
+        Engine.Reset();
+        foreach (var p in values ?? new Dictionary<string, object>())
+            if (p.Value is int i) PlayerPrefs.SetInt(p.Key, i);
+            else PlayerPrefs.SetString(p.Key, p.Value as string ?? Json.Serialize(p.Value));
+        foreach (var p in encrypted ?? new Dictionary<string, object>())
+            if (p.Value is int i) EncryptedPlayerPrefs.SetInt(p.Key, i);
+            else EncryptedPlayerPrefs.SetString(p.Key, p.Value as string ?? Json.Serialize(p.Value));
+        PlayerPrefs.Save();
+        Engine.Reset();
         return path;
     }
 
