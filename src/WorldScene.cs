@@ -1332,7 +1332,9 @@ public class WorldScene : World
 
 			if(GameManager.Instance.getOutfit("medicine") == 0)
 			{
-				g.GetComponent<CoolingBtn>().setDisable(true);
+				CoolingBtn coolbtn = g.GetComponent<CoolingBtn>();
+				if(coolbtn != null) coolbtn.setDisable(true);
+				else g.GetComponent<NGUIBtn>().setDisable(true);
 			}
 			
 			int h2p = health;
