@@ -79,10 +79,9 @@ public class EventManager : MonoBehaviour {
 		}
 		if(s.notification!=null){
 			GameManager.Instance.gameScene.notify(GameManager.Instance.getString (s.notification));
-			// The scene reward is only added when the scene also has a notification.
-			if(s.reward!=null){
-				GameManager.Instance.addStoreM(s.reward);
-			}
+		}
+		if(s.reward!=null){
+			GameManager.Instance.addStoreM(s.reward);
 		}
 		startStory(s);
 	}

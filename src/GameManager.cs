@@ -146,9 +146,8 @@ public class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Shows the new counts in the Game scene's tables, build buttons and open builder popup.
-	/// Each table refreshes only while it is visible; the popup only while it has rows and shows
-	/// the name asked for.
+	/// Shows the new counts in the Game scene's tables (each only while it is visible) and the
+	/// build buttons. The builder popup is refreshed by its own build, buy and event calls.
 	/// </summary>
 	void showChange(){
 		save();
@@ -157,12 +156,9 @@ public class GameManager : MonoBehaviour {
 		gameScene.updateStoresView("stores");
 		gameScene.updateStoresView("weapons");
 		gameScene.updateStoresView("perks");
-		gameScene.refreshBuildButtons();
-		if(gameScene.builderTable.transform.childCount > 0){
-			gameScene.updatebuildpopup("build");
-			gameScene.updatebuildpopup("craft");
-			gameScene.updatebuildpopup("buy");
-		}
+		// Checked only until the first button shows, as each check posts an unbuilt item's line;
+		// later the popups and Start check them.
+		if(!gameScene.buildBtn.activeSelf) gameScene.refreshBuildButtons();
 	}
 
 	public int getGame(string key){
@@ -177,7 +173,8 @@ public class GameManager : MonoBehaviour {
 
 	public void addGame(string key, int value){
 		game[key] = getGame(key) + value;
-		save();
+		// Arrivals and deaths show in the village header at once.
+		if(key == "population") showChange(); else save();
 	}
 
 	public float getStore(string key){

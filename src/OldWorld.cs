@@ -443,7 +443,7 @@ public class World : MonoBehaviour {
 	public void narrateMove(string oldTile, string newTile) 
 	{
 		string s = null;
-	
+		oldTile = oldTile.Substring(0, 1); newTile = newTile.Substring(0, 1);
 		switch(oldTile) 
 		{
 		case ";": // forest

@@ -17,7 +17,7 @@ public class OutsideTap : MonoBehaviour
     private float     _TRAPS_DELAY = 30;                    // check traps delay
     private float[]   _POP_DELAY = new float[] { 0.5f, 3 }; // new person arrived delay
     //                                  worker                 delay    income
-    private Dictionary<string, ItemOutSide> _INCOME = new Dictionary<string, ItemOutSide> { //woker income
+    private static Dictionary<string, ItemOutSide> _INCOME = new Dictionary<string, ItemOutSide> { //woker income
         { "gatherer", new ItemOutSide() {
                 delay = 10,
                 stores = new Dictionary<string, float> { {"wood",       1} }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// One scene of an event. reward is only given when notification is set; the combat fields are
+/// One scene of an event. WorldScene gives reward only when notification is set; the combat fields are
 /// read only when combat is set.
 /// </summary>
 public class scenesParam
