@@ -31,9 +31,7 @@ public class CombatJobsTests
         foreach (string p in parts)
             cmds.AddRange(!p.StartsWith("@") ? p.Split(';') : p.Substring(1).SelectMany(c => c == 'f' ? fight.Split(';')
                 : c == 's' ? new[] { "show" } : new[] { "touch " + (c == 'L' ? "220 640" : c == 'R' ? "500 640" : c == 'U' ? "360 880" : "360 400") + " 0.1", "wait 1" }));
-        string output = HostRun.Run(save, cmds.ToArray());
-        Assert.DoesNotContain("\nerror ", "\n" + output);
-        return output;
+        return HostRun.Run(save, cmds.ToArray());
     }
 
     static string After(string output, string mark) => output.Substring(output.LastIndexOf(mark));

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 // Path, map and world jobs (J17-J20) played through the host on stage 1 (village at (7,7), water north of it).
 public class ExploreJobsTests
@@ -18,13 +19,6 @@ public class ExploreJobsTests
             new Dictionary<string, object> { { "outfit", "{" + packed + "}" } });
     }
 
-    static string Run(string save, params string[] commands)
-    {
-        string output = HostRun.Run(save, commands);
-        Assert.DoesNotContain("\nerror ", "\n" + output);
-        return output;
-    }
-
     // From the title to stage 1 with the saved outfit (the supplies view left shut), then the given commands.
     static string Explore(string save, params string[] commands) =>
         Run(save, new[] { "click Play", "wait 3", "click pathTap", "wait 2", "click EmbarkBtn", "wait 2",
@@ -36,15 +30,6 @@ public class ExploreJobsTests
         "wait 1" }).ToArray();
 
     static string[] Then(params object[] parts) => parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
-
-    static Dictionary<string, object> Saved(string save, string key, bool encrypted)
-    {
-        System.Environment.SetEnvironmentVariable("PREFS_FILE", save);
-        Engine.Reset();
-        string json = encrypted ? EncryptedPlayerPrefs.GetString(key, "{}") : PlayerPrefs.GetString(key, "{}");
-        Engine.Reset();
-        return (Dictionary<string, object>)Json.Deserialize(json);
-    }
 
     [Fact]
     public void J17_outfitting_packs_within_stock_and_space_then_embarks()
@@ -64,7 +49,7 @@ public class ExploreJobsTests
         Assert.Contains(table + "rifle/name/num: 0", output);        // 5 does not fit in 3.9 free
         Assert.Contains("supplyView/free: free 6/10", output);
         Assert.Contains("scene Map", output);
-        var stores = Saved(save, "stores", false);
+        var stores = Saved(save, "stores");
         Assert.Equal(8L, stores["cured meat"]);
         Assert.Equal(0L, stores["iron sword"]);
         Assert.Equal(1L, stores["rifle"]);
@@ -90,7 +75,7 @@ public class ExploreJobsTests
         string home = map.Substring(map.IndexOf("scene Game"));
         Assert.Contains("GameScene/PathScene/PathText: A Dusty Path", home);
         Assert.Contains("scene World", home);
-        Assert.Equal(1L, Saved(save, "game", false)["currentstage"]);
+        Assert.Equal(1L, Saved(save, "game")["currentstage"]);
     }
 
     [Fact]
@@ -167,6 +152,6 @@ public class ExploreJobsTests
         Assert.DoesNotContain("The Iron Mine", cleared.Substring(cleared.IndexOf("UIRoot/Map")));
         Assert.DoesNotContain("suppliesTable/torch", cleared);
         Assert.Contains("scene Game", cleared);
-        Assert.Equal(1L, Saved(save, "buildings", false)["iron mine"]);
+        Assert.Equal(1L, Saved(save, "buildings")["iron mine"]);
     }
 }

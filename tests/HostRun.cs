@@ -24,6 +24,7 @@ public static class HostRun
         return path;
     }
 
+    // Fails the test on any script error the host printed.
     public static string Run(string prefs, params string[] commands)
     {
         var psi = new ProcessStartInfo("dotnet", "Host.dll")
@@ -39,6 +40,17 @@ public static class HostRun
         string output = p.StandardOutput.ReadToEnd();
         p.WaitForExit();
         err.Wait();
+        Xunit.Assert.DoesNotContain("\nerror ", "\n" + output);
         return output;
+    }
+
+    // Reads a saved key back through the stand-ins, as the game would on its next start.
+    public static Dictionary<string, object> Saved(string save, string key, bool encrypted = false)
+    {
+        System.Environment.SetEnvironmentVariable("PREFS_FILE", save);
+        Engine.Reset();
+        string json = encrypted ? EncryptedPlayerPrefs.GetString(key, "{}") : PlayerPrefs.GetString(key, "{}");
+        Engine.Reset();
+        return (Dictionary<string, object>)Json.Deserialize(json);
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
+using static HostRun;
 
 // Outside jobs (J13-J16): gathering, traps, the village, workers and events, played through the host.
 public class OutsideJobsTests
@@ -14,13 +15,6 @@ public class OutsideJobsTests
         return HostRun.NewSave(new Dictionary<string, object> {
             { "game", ("{'start':1,'room':1,'level':3,'fire':4,'temperature':4,'builder':1" + game + "}").Replace('\'', '"') },
             { "stores", stores.Replace('\'', '"') }, { "buildings", buildings.Replace('\'', '"') }, { "workers", workers.Replace('\'', '"') } });
-    }
-
-    static string Run(string save, params string[] commands)
-    {
-        string output = HostRun.Run(save, commands);
-        Assert.DoesNotContain("\nerror ", "\n" + output);
-        return output;
     }
 
     // Every value shown for a label, oldest first.

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static HostRun;
 
 // Room jobs (J7-J12): fire and warmth, the stranger and builder, tabs, build/craft, buy, score and home, through the host.
 public class RoomJobsTests
@@ -20,13 +21,6 @@ public class RoomJobsTests
     }
 
     const string Builder = ",'room':1,'level':4,'temperature':3,'fire':3,'outside':1,'builder':1";
-
-    static string Run(string save, params string[] commands)
-    {
-        string output = HostRun.Run(save, commands);
-        Assert.DoesNotMatch(new Regex("^error ", RegexOptions.Multiline), output);
-        return output;
-    }
 
     static string Last(string output, string path)
     {

@@ -2,17 +2,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Xunit;
+using static HostRun;
 
 // The ship tab (J24) and the dragon flight (J25), played through the host.
 public class ShipJobsTests
 {
-    static string Run(string save, params string[] commands)
-    {
-        string output = HostRun.Run(save, commands);
-        Assert.DoesNotContain("\nerror ", "\n" + output);
-        return output;
-    }
-
     static string Save(string game, float herb) => HostRun.NewSave(new Dictionary<string, object> {
         { "game", "{\"start\":1,\"room\":1,\"level\":3,\"fire\":4,\"temperature\":4,\"spaceShip\":1," + game + "}" },
         { "stores", "{\"dragon herb\":" + herb.ToString(CultureInfo.InvariantCulture) + "}" } });

@@ -1,18 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 // The shop (J26) and the saved state across a restart (J27), played through the host.
 public class ShopSaveJobsTests
 {
     const string Table = "Shop_Popup/MaterialTap/Table/";
-
-    static string Run(string save, params string[] commands)
-    {
-        string output = HostRun.Run(save, commands);
-        Assert.DoesNotContain("\nerror ", "\n" + output);
-        return output;
-    }
 
     // The output from the last line that starts with `from`.
     static string After(string output, string from) => output.Substring(output.LastIndexOf(from));
@@ -55,16 +49,6 @@ public class ShopSaveJobsTests
         Assert.DoesNotContain("Shop_Popup", After(output, "GameScene/RoomScene/RoomText"));
     }
 
-    // Reads a saved key back through the stand-ins, as the game does on its next start.
-    static string Saved(string save, string key)
-    {
-        System.Environment.SetEnvironmentVariable("PREFS_FILE", save);
-        Engine.Reset();
-        string value = PlayerPrefs.GetString(key, "");
-        Engine.Reset();
-        return value;
-    }
-
     static string[] Outside(string output, int start) => System.Array.FindAll(
         output.Substring(start).Split("scene Map")[0].Split('\n'), l => l.StartsWith("GameScene/OutsideScene/"));
 
@@ -86,9 +70,9 @@ public class ShopSaveJobsTests
         string[] before = Outside(first, first.LastIndexOf("scene Game"));
         Assert.Contains(before, l => l.Contains("storesTable/wood/Num: 80"));   // 300 + 500 bought, + a worker's tick
         Assert.Contains("GameScene/OutsideScene/workerView/Child/Panel/workerTable/hunter/name/num: 2", before);
-        string game = Saved(save, "game"), character = Saved(save, "character"), stolen = Saved(save, "stolen");
-        Assert.Contains("\"music\":0", game);
-        Assert.Contains("\"currentstage\":1", game);
+        var game = Saved(save, "game"); var character = Saved(save, "character"); var stolen = Saved(save, "stolen");
+        Assert.Equal(0L, game["music"]);
+        Assert.Equal(1L, game["currentstage"]);
 
         string second = Run(save, "show", "click Play", "wait 3", "click outsideTap", "wait 1", "click workerBtn", "wait 0.5", "show",
             "click pathTap", "wait 1", "show", "click EmbarkBtn", "wait 2", "click StageBtn1", "wait 0.5", "show",

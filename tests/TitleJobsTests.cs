@@ -1,28 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 // Title and intro jobs (J1-J6) played through the host.
 public class TitleJobsTests
 {
     static readonly Dictionary<string, object> Started = new Dictionary<string, object> { { "game", "{\"start\":1,\"music\":1,\"effect\":1}" } };
-
-    static string Run(string save, params string[] commands)
-    {
-        string output = HostRun.Run(save, commands);
-        Assert.DoesNotContain("\nerror ", "\n" + output);
-        return output;
-    }
-
-    // Reads a saved key back through the stand-ins, as the game would on its next start.
-    static Dictionary<string, object> Saved(string save, string key, bool encrypted)
-    {
-        System.Environment.SetEnvironmentVariable("PREFS_FILE", save);
-        Engine.Reset();
-        string json = encrypted ? EncryptedPlayerPrefs.GetString(key, "{}") : PlayerPrefs.GetString(key, "{}");
-        Engine.Reset();
-        return (Dictionary<string, object>)Json.Deserialize(json);
-    }
 
     [Fact]
     public void J01_title_opens_and_play_goes_to_intro_or_game()
@@ -55,8 +39,8 @@ public class TitleJobsTests
         Assert.Contains("inactive Reset", after);
         Assert.Contains("scene Intro", after);
 
-        Assert.False(Saved(save, "game", false).ContainsKey("start"));
-        Assert.Equal(0L, Saved(save, "game", false)["music"]);
+        Assert.False(Saved(save, "game").ContainsKey("start"));
+        Assert.Equal(0L, Saved(save, "game")["music"]);
         var previous = Saved(save, "previousstores", true);
         Assert.Equal(Splash.storesMap.Count, previous.Count);
         Assert.InRange(System.Convert.ToSingle(previous["wood"]), 10f, 90f);
@@ -70,12 +54,12 @@ public class TitleJobsTests
         string output = Run(save, "click sound", "wait 0.1", "show", "click Music", "click Effect", "click Soundpopup/Child/Close", "show", "click Music");
         Assert.Contains("Splash/Soundpopup/Child/Music/Label: music", output);
         Assert.Contains("inactive Music", output);
-        Assert.Equal(0L, Saved(save, "game", false)["music"]);
-        Assert.Equal(0L, Saved(save, "game", false)["effect"]);
+        Assert.Equal(0L, Saved(save, "game")["music"]);
+        Assert.Equal(0L, Saved(save, "game")["effect"]);
 
         Run(save, "click sound", "wait 0.1", "click Music");
-        Assert.Equal(1L, Saved(save, "game", false)["music"]);
-        Assert.Equal(0L, Saved(save, "game", false)["effect"]);
+        Assert.Equal(1L, Saved(save, "game")["music"]);
+        Assert.Equal(0L, Saved(save, "game")["effect"]);
     }
 
     [Fact]
@@ -111,7 +95,7 @@ public class TitleJobsTests
         Assert.Contains("First of all, you should need to find a house to stay in.", output);
         Assert.Contains("Log_1: for the time being, I should hide here.", output);
         Assert.DoesNotContain("stroyText", output.Substring(output.IndexOf("Log_1")));
-        Assert.Equal(1L, Saved(save, "game", false)["seenstroy"]);
+        Assert.Equal(1L, Saved(save, "game")["seenstroy"]);
 
         output = Run(HostRun.NewSave(), "click Play", "wait 1", "show", "click SkipBtn", "wait 4", "click rowBtn", "wait 1",
             "click rowBtn", "wait 10", "show", "click rowBtn", "wait 10.5", "show", "wait 3", "show");

@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float deltaTime => Engine.deltaTime;
         public static float time => (float)Engine.time;
         public static float timeScale { get; set; } = 1f;
-        public static float realtimeSinceStartup => (float)Engine.realTime;
     }
 
     public static class Application
@@ -34,7 +33,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
         static readonly List<Object> pendingDestroy = new List<Object>();
-        internal static double time, realTime;
+        internal static double time;
         internal static float deltaTime;
         internal static string pendingLevel;
         static int frame;
@@ -45,7 +44,6 @@ namespace UnityEngine
             frame++;
             deltaTime = FrameTime * Time.timeScale;
             time += deltaTime;
-            realTime += FrameTime;
             RunStarts();
             foreach (MonoBehaviour mb in behaviours.ToArray()) if (Running(mb)) CallNamed(mb, "Update");
             RunCoroutines();
@@ -103,7 +101,7 @@ namespace UnityEngine
             invokes.Clear();
             pendingDestroy.Clear();
             pendingLevel = null;
-            time = realTime = 0;
+            time = 0;
             deltaTime = 0;
             frame = 0;
             Time.timeScale = 1f;
