@@ -1,7 +1,9 @@
 // Console host: does Unity's part (loads the scenes the code asks for, runs frames, turns typed commands into taps and touches, prints the screen).
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -12,7 +14,7 @@ public static class Program
     public static void Main()
     {
         Console.OutputEncoding = new UTF8Encoding(false);
-        Console.SetError(new ErrorWatch(Console.Error));
+        Engine.ScriptError = ScriptError;
         Engine.LevelLoader = LoadLevel;
         MobileNative.OnCall += (type, value) => Console.WriteLine("native " + type + " " + value);
         Guard(() => LoadLevel("Title"));
@@ -154,48 +156,22 @@ public static class Program
         try { act(); }
         catch (Exception e)
         {
-            while (e is System.Reflection.TargetInvocationException && e.InnerException != null) e = e.InnerException;
-            ScriptError(e.ToString());
+            while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+            ScriptError(e);
         }
     }
 
-    // An exception as .NET prints it, shown as one line: type, message and the top frame in the game's scripts.
-    static void ScriptError(string dump)
+    // One line: type, message and the top frame in the game's scripts.
+    static void ScriptError(Exception e)
     {
-        string[] lines = dump.Replace("\r", "").Split('\n');
-        string head = lines[0], where = "";
-        int colon = head.IndexOf(": ");
-        string type = colon > 0 ? head.Substring(0, colon) : head;
-        type = type.Substring(type.LastIndexOf('.') + 1);
-        string message = colon > 0 ? head.Substring(colon + 2) : "";
-        var game = typeof(Splash).Assembly;
-        foreach (string l in lines)
+        string where = "";
+        foreach (StackFrame f in new StackTrace(e, true).GetFrames())
         {
-            string t = l.Trim();
-            int paren = t.IndexOf('(');
-            if (!t.StartsWith("at ") || paren < 0) continue;
-            string method = t.Substring(3, paren - 3);
-            int dot = method.LastIndexOf('.');
-            if (dot < 0 || game.GetType(method.Substring(0, dot)) == null) continue;
-            int at = t.LastIndexOf(" in ");
-            where = " at " + method + (at > 0 ? " (" + Path.GetFileName(t.Substring(at + 4)).Replace(":line ", ":") + ")" : "");
+            MethodBase m = f.GetMethod();
+            if (m?.DeclaringType?.Assembly != typeof(Splash).Assembly) continue;
+            where = " at " + m.DeclaringType.FullName + "." + m.Name + (f.GetFileName() == null ? "" : " (" + Path.GetFileName(f.GetFileName()) + ":" + f.GetFileLineNumber() + ")");
             break;
         }
-        Console.WriteLine("error " + type + ": " + message + where);
-    }
-
-    // The engine logs a script's exception to standard error as "Error: " + the exception; it is also reported on standard output.
-    sealed class ErrorWatch : TextWriter
-    {
-        readonly TextWriter err;
-        public ErrorWatch(TextWriter err) { this.err = err; }
-        public override Encoding Encoding => err.Encoding;
-        public override void Write(char c) => err.Write(c);
-        public override void Write(string s) => err.Write(s);
-        public override void WriteLine(string s)
-        {
-            err.WriteLine(s);
-            if (s != null && s.StartsWith("Error: ") && s.Contains("\n   at ")) ScriptError(s.Substring(7));
-        }
+        Console.WriteLine("error " + e.GetType().Name + ": " + e.Message + where);
     }
 }

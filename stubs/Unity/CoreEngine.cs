@@ -279,7 +279,9 @@ namespace UnityEngine
         }
 
         // An exception in a script is logged and the frame goes on, as in Unity.
-        static void Report(Exception ex) => Debug.LogError(ex.ToString());
+        // A script's exception is logged, as Unity does, and handed to the host; the frame goes on.
+        public static Action<Exception> ScriptError;
+        static void Report(Exception ex) { Debug.LogError(ex.ToString()); ScriptError?.Invoke(ex); }
 
         // The message to every script on go that has the method; true when one had it.
         internal static bool Deliver(GameObject go, string name, object value)
