@@ -88,7 +88,7 @@ public class RoomJobsTests
         Assert.DoesNotContain("storesTable", parts[2]);
         Assert.Contains("GameScene/ShipScene" + Items + "stores/", parts[3]);
         Assert.Contains("GameScene/ShipScene" + Items + "weapons/", parts[3]);
-        Assert.Equal(1, Regex.Matches(output, "no object shipTap/newObject").Count);
+        Assert.Single(Regex.Matches(output, "no object shipTap/newObject"));
     }
 
     [Fact]
@@ -154,7 +154,7 @@ public class RoomJobsTests
             "click stokeBtn", "wait 1", "click homeBtn", "wait 1", "click Play", "wait 1", "click stokeBtn", "wait 1", "show",
             "wait 6", "click stokeBtn", "wait 1", "click shopBtn", "wait 1", "show");
         Assert.Equal(2, Regex.Matches(output, "native leader1 4000\n").Count);
-        Assert.Equal(1, Regex.Matches(output, "native achieve 6\n").Count);
+        Assert.Single(Regex.Matches(output, "native achieve 6\n"));
         Assert.Contains("scene Title\nscene Game\n", output);
         // The stoke's cooldown goes on after the reload: the first tap is refused, the one after 8 s is not.
         string[] shows = output.Split("GameScene/Taps/roomTap/Label: room\n");
