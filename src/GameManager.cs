@@ -162,8 +162,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public int getGame(string key){
-		int v;
-		return game.TryGetValue(key, out v) ? v : 0;
+		return game.GetValueOrDefault(key);
 	}
 
 	public void setGame(string key, int value){
@@ -178,8 +177,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public float getStore(string key){
-		float v;
-		return stores.TryGetValue(key, out v) ? v : 0f;
+		return stores.GetValueOrDefault(key);
 	}
 
 	public void addStore(string key, float value){
@@ -204,16 +202,13 @@ public class GameManager : MonoBehaviour {
 			float take = Mathf.Min(have, -pair.Value);
 			if(take <= 0f) continue;
 			stores[pair.Key] = have - take;
-			float was;
-			stolen.TryGetValue(pair.Key, out was);
-			stolen[pair.Key] = was + take;
+			stolen[pair.Key] = stolen.GetValueOrDefault(pair.Key) + take;
 		}
 		showChange();
 	}
 
 	public float getOutfit(string key){
-		float v;
-		return outfit.TryGetValue(key, out v) ? v : 0f;
+		return outfit.GetValueOrDefault(key);
 	}
 
 	public void addOutfit(string key, float value){
@@ -222,8 +217,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public int getBuilding(string key){
-		int v;
-		return buildings.TryGetValue(key, out v) ? v : 0;
+		return buildings.GetValueOrDefault(key);
 	}
 
 	public void addBuilding(string key, int value){
@@ -232,9 +226,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void addWoker(string key, int value){
-		int v;
-		workers.TryGetValue(key, out v);
-		workers[key] = v + value;
+		workers[key] = workers.GetValueOrDefault(key) + value;
 		save();
 		// The rows are rebuilt with a coroutine, which needs the outside view active.
 		if(gameScene != null && gameScene.outsideCode.gameObject.activeInHierarchy){
@@ -250,8 +242,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public int getCharacter(string key){
-		int v;
-		return character.TryGetValue(key, out v) ? v : 0;
+		return character.GetValueOrDefault(key);
 	}
 
 	public void addCharacter(string key, int value){
