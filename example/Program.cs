@@ -65,10 +65,8 @@ public static class Program
 
     static void Frames(int n)
     {
-        for (int i = 0; i < n; i++) Step();
+        for (int i = 0; i < n; i++) Engine.Step();
     }
-
-    static void Step() => Guard(Engine.Step);
 
     static void Click(string path)
     {
@@ -89,7 +87,7 @@ public static class Program
         Vector3 sp = cam != null ? cam.WorldToScreenPoint(go.transform.position) : new Vector3(360, 640, 0);
         SetTouch(go, new Vector2(sp.x, sp.y));
         Tap(go, true, true);
-        Step();   // a tap takes a frame
+        Engine.Step();   // a tap takes a frame
     }
 
     // The first object of that name, active or not, so that an inactive one is refused by name.
@@ -112,13 +110,14 @@ public static class Program
     }
 
     // OnPress(true) on press; OnPress(false) then OnClick on release, as NGUI delivers a tap.
+    // A script's exception is reported by the engine, and the other messages still go.
     static void Tap(GameObject go, bool press, bool release)
     {
         if (go == null) return;
-        if (press) Guard(() => go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver));
+        if (press) go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         if (!release) return;
-        Guard(() => go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver));
-        Guard(() => go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver));
+        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
     }
 
     // Held for the given frames (at least two): Began, Stationary..., Ended on the last.
@@ -137,7 +136,7 @@ public static class Program
             SetTouch(go, pos);
             if (i == 0) Tap(go, true, false);
             if (i == frames - 1) Tap(go, false, true);
-            Step();
+            Engine.Step();
         }
         Engine.Touches.Clear();
     }

@@ -70,45 +70,32 @@ public class GameManager : MonoBehaviour {
 	}
 
 	void load(){
-		game = ints(read("game", false));
-		stores = floats(read("stores", false));
-		outfit = floats(read("outfit", true));
-		perks = ints(read("perks", false));
-		workers = ints(read("workers", false));
-		buildings = ints(read("buildings", false));
-		character = ints(read("character", false));
-		stolen = floats(read("stolen", false));
+		game = read("game", false, System.Convert.ToInt32);
+		stores = read("stores", false, System.Convert.ToSingle);
+		outfit = read("outfit", true, System.Convert.ToSingle);
+		perks = read("perks", false, System.Convert.ToInt32);
+		workers = read("workers", false, System.Convert.ToInt32);
+		buildings = read("buildings", false, System.Convert.ToInt32);
+		character = read("character", false, System.Convert.ToInt32);
+		stolen = read("stolen", false, System.Convert.ToSingle);
 		// A new install starts with music and effects on.
-		if(!game.ContainsKey("music")) game["music"] = 1;
-		if(!game.ContainsKey("effect")) game["effect"] = 1;
-		currentstage = game.ContainsKey("currentstage") ? game["currentstage"] : 1;
-		highstage = game.ContainsKey("highstage") ? game["highstage"] : 1;
+		game.TryAdd("music", 1);
+		game.TryAdd("effect", 1);
+		currentstage = game.GetValueOrDefault("currentstage", 1);
+		highstage = game.GetValueOrDefault("highstage", 1);
 		BgAudio.mute = getGame("music") <= 0;
 		for(int i = 0; i < EffectAudios.Length; i++){
 			EffectAudios[i].mute = getGame("effect") <= 0;
 		}
 	}
 
-	string read(string key, bool encrypted){
+	Dictionary<string, T> read<T>(string key, bool encrypted, System.Func<object, T> convert){
 		string json = encrypted ? EncryptedPlayerPrefs.GetString(key, "{}") : PlayerPrefs.GetString(key, "{}");
 		savedJson[key] = json;
-		return json;
-	}
-
-	static Dictionary<string, int> ints(string json){
-		Dictionary<string, int> d = new Dictionary<string, int>();
+		Dictionary<string, T> d = new Dictionary<string, T>();
 		Dictionary<string, object> o = Json.Deserialize(json) as Dictionary<string, object>;
 		if(o != null){
-			foreach(KeyValuePair<string, object> pair in o) d[pair.Key] = System.Convert.ToInt32(pair.Value);
-		}
-		return d;
-	}
-
-	static Dictionary<string, float> floats(string json){
-		Dictionary<string, float> d = new Dictionary<string, float>();
-		Dictionary<string, object> o = Json.Deserialize(json) as Dictionary<string, object>;
-		if(o != null){
-			foreach(KeyValuePair<string, object> pair in o) d[pair.Key] = System.Convert.ToSingle(pair.Value);
+			foreach(KeyValuePair<string, object> pair in o) d[pair.Key] = convert(pair.Value);
 		}
 		return d;
 	}
@@ -235,9 +222,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void addPerk(string name){
-		if(!perks.ContainsKey(name)){
-			perks[name] = 1;
-		}
+		perks.TryAdd(name, 1);
 		showChange();
 	}
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 // Combat, going home and clearing stage 1 (J21-J23) played through the host; encounters follow RANDOM_SEED 1.
 public class CombatJobsTests
@@ -33,8 +34,6 @@ public class CombatJobsTests
                 : c == 's' ? new[] { "show" } : new[] { "touch " + (c == 'L' ? "220 640" : c == 'R' ? "500 640" : c == 'U' ? "360 880" : "360 400") + " 0.1", "wait 1" }));
         return HostRun.Run(save, cmds.ToArray());
     }
-
-    static string After(string output, string mark) => output.Substring(output.LastIndexOf(mark));
 
     [Fact]
     public void J21_fight_by_distance_and_terrain_ammo_perks_loot_and_the_last_meds()

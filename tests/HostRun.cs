@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 // Runs the host (example/) as a player does: typed commands in, printed screen out.
@@ -43,6 +44,13 @@ public static class HostRun
         Xunit.Assert.DoesNotContain("\nerror ", "\n" + output);
         return output;
     }
+
+    // Every value shown for a label, oldest first.
+    public static List<string> Values(string output, string path) =>
+        output.Split('\n').Where(l => l.StartsWith(path + ": ")).Select(l => l.Substring(path.Length + 2)).ToList();
+
+    // The output from the last line that starts with `from`.
+    public static string After(string output, string from) => output.Substring(output.LastIndexOf(from));
 
     // Reads a saved key back through the stand-ins, as the game would on its next start.
     public static Dictionary<string, object> Saved(string save, string key, bool encrypted = false)

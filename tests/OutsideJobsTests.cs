@@ -17,12 +17,6 @@ public class OutsideJobsTests
             { "stores", stores.Replace('\'', '"') }, { "buildings", buildings.Replace('\'', '"') }, { "workers", workers.Replace('\'', '"') } });
     }
 
-    // Every value shown for a label, oldest first.
-    static List<string> Values(string output, string path)
-    {
-        return output.Split('\n').Where(l => l.StartsWith(path + ": ")).Select(l => l.Substring(path.Length + 2)).ToList();
-    }
-
     [Fact]
     public void J13_gather_wood_with_cart_and_check_baited_traps()
     {

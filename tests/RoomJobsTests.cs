@@ -24,7 +24,7 @@ public class RoomJobsTests
 
     static string Last(string output, string path)
     {
-        return output.Split('\n').Where(l => l.StartsWith(path + ": ")).Select(l => l.Substring(path.Length + 2)).LastOrDefault();
+        return Values(output, path).LastOrDefault();
     }
 
     static int Count(string output, string text)

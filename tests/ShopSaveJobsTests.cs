@@ -8,9 +8,6 @@ public class ShopSaveJobsTests
 {
     const string Table = "Shop_Popup/MaterialTap/Table/";
 
-    // The output from the last line that starts with `from`.
-    static string After(string output, string from) => output.Substring(output.LastIndexOf(from));
-
     [Fact]
     public void J26_shop_turns_crystals_into_materials_and_billing_answers_unpaid()
     {

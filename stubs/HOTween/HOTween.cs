@@ -44,14 +44,12 @@ namespace Holoville.HOTween
             foreach (Tweener tw in tweens.ToArray())
             {
                 if (tw.killed) continue;
-                UnityEngine.Object uo = tw.target as UnityEngine.Object;
-                if (tw.target is UnityEngine.Object && uo == null) { tw.killed = true; continue; }
+                if (tw.target is UnityEngine.Object uo && uo == null) { tw.killed = true; continue; }
                 bool done;
                 try { done = tw.Step(dt); }
                 catch { tw.killed = true; throw; }
                 if (!done) continue;
                 tw.killed = true;
-                tweens.Remove(tw);
                 if (tw.parms.onComplete != null) tw.parms.onComplete();
             }
             tweens.RemoveAll(tw => tw.killed);

@@ -15,14 +15,13 @@ public static class NGUIMath
         foreach (UIWidget w in content.GetComponentsInChildren<UIWidget>(true))
         {
             if (!w.enabled || !Shown(w.transform, relativeTo)) continue;
-            Vector2 min, max;
-            w.GetRect(out min, out max);
-            foreach (Vector3 corner in new[] { new Vector3(min.x, min.y), new Vector3(max.x, min.y), new Vector3(min.x, max.y), new Vector3(max.x, max.y) })
+            Vector2 h = w.localSize * 0.5f;
+            foreach (Vector3 corner in new[] { new Vector3(-h.x, -h.y), new Vector3(h.x, -h.y), new Vector3(-h.x, h.y), new Vector3(h.x, h.y) })
             {
                 Vector3 p = ToSpace(w.transform, relativeTo, corner);
                 if (!any) { lo = hi = p; any = true; continue; }
-                lo = new Vector3(Mathf.Min(lo.x, p.x), Mathf.Min(lo.y, p.y), Mathf.Min(lo.z, p.z));
-                hi = new Vector3(Mathf.Max(hi.x, p.x), Mathf.Max(hi.y, p.y), Mathf.Max(hi.z, p.z));
+                lo = Vector3.Min(lo, p);
+                hi = Vector3.Max(hi, p);
             }
         }
         return new Bounds((lo + hi) * 0.5f, hi - lo);
@@ -37,10 +36,7 @@ public static class NGUIMath
     static Vector3 ToSpace(Transform t, Transform root, Vector3 p)
     {
         for (; t != null && t != root; t = t.parent)
-        {
-            Vector3 s = t.localScale;
-            p = t.localPosition + t.localRotation * new Vector3(p.x * s.x, p.y * s.y, p.z * s.z);
-        }
+            p = t.localPosition + t.localRotation * Vector3.Scale(p, t.localScale);
         return p;
     }
 }

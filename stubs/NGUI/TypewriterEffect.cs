@@ -8,8 +8,9 @@ public class TypewriterEffect : MonoBehaviour
 
     string mFull = "", mShown;
     float mCount;
+    UILabel mLabel;
 
-    UILabel label { get { return GetComponent<UILabel>(); } }
+    UILabel label { get { if (mLabel == null) mLabel = GetComponent<UILabel>(); return mLabel; } }
 
     void OnEnable() { ResetToBeginning(); }
 

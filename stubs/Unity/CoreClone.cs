@@ -12,15 +12,8 @@ namespace UnityEngine
 
         internal static Object Instantiate(Object original)
         {
-            if (original is null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.go;
-            if (src == null)
-            {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            if (src == null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject root = CloneTree(src, null, map);
             foreach (KeyValuePair<object, object> p in new List<KeyValuePair<object, object>>(map))

@@ -179,7 +179,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     Disable(mb);
-                    StopCoroutines(co => co.owner == mb);
+                    mb.StopAllCoroutines();
                 }
             foreach (Transform t in go.transform.children.ToArray())
                 if (t.go.selfActive) Deactivate(t.go);
@@ -210,7 +210,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     Disable(mb);
-                    StopCoroutines(co => co.owner == mb);
+                    mb.StopAllCoroutines();
                     if (mb.awoken) CallNamed(mb, "OnDestroy");
                 }
                 c.go.components.Remove(c);
@@ -232,7 +232,7 @@ namespace UnityEngine
             foreach (Component c in go.components)
             {
                 c.destroyed = true;
-                if (c is MonoBehaviour mb) StopCoroutines(co => co.owner == mb);
+                if (c is MonoBehaviour mb) mb.StopAllCoroutines();
             }
             foreach (Transform t in go.transform.children) MarkDestroyed(t.go);
         }
@@ -278,7 +278,8 @@ namespace UnityEngine
             catch (TargetInvocationException ex) { Report(ex.InnerException); return null; }
         }
 
-        // An exception in a script is logged and the frame goes on, as in Unity.
+        internal static object[] Args(MethodInfo m, object value) => m.GetParameters().Length == 0 ? null : new[] { value };
+
         // A script's exception is logged, as Unity does, and handed to the host; the frame goes on.
         public static Action<Exception> ScriptError;
         static void Report(Exception ex) { Debug.LogError(ex.ToString()); ScriptError?.Invoke(ex); }
@@ -293,7 +294,7 @@ namespace UnityEngine
                 MethodInfo m = FindMethod(c.GetType(), name, value);
                 if (m == null) continue;
                 any = true;
-                Call(m, c, m.GetParameters().Length == 0 ? null : new[] { value });
+                Call(m, c, Args(m, value));
             }
             return any;
         }

@@ -10,7 +10,6 @@ namespace UnityEngine
         internal bool selfActive = true, asset, keep;
         readonly Transform tr;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { Engine.roots.Add(this); }
 
         // Not yet in the scene's roots: the parser and Instantiate place it themselves.
@@ -27,7 +26,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public bool activeSelf => selfActive;
         public bool activeInHierarchy => !destroyed && selfActive && (tr.parentT == null || tr.parentT.go.activeInHierarchy);
@@ -95,7 +93,7 @@ namespace UnityEngine
             if (rootOnly) name = name.Substring(1);
             int slash = name.IndexOf('/');
             string first = slash < 0 ? name : name.Substring(0, slash);
-            foreach (GameObject root in Engine.roots.ToArray())
+            foreach (GameObject root in Engine.roots)
             {
                 GameObject g = FindIn(root, first, slash < 0 ? null : name.Substring(slash + 1), rootOnly);
                 if (g != null) return g;
@@ -111,7 +109,7 @@ namespace UnityEngine
                 if (t != null && t.go.activeInHierarchy) return t.go;
             }
             if (rootOnly) return null;
-            foreach (Transform c in g.tr.children.ToArray())
+            foreach (Transform c in g.tr.children)
             {
                 GameObject f = FindIn(c.go, first, rest, false);
                 if (f != null) return f;
@@ -129,21 +127,11 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             if (!activeInHierarchy) return;
-            List<GameObject> all = new List<GameObject>();
-            foreach (Transform t in GetComponentsInChildren<Transform>()) all.Add(t.go);
             bool any = false;
-            foreach (GameObject g in all) if (g.activeInHierarchy) any |= Engine.Deliver(g, methodName, value);
+            foreach (Transform t in GetComponentsInChildren<Transform>()) if (t.go.activeInHierarchy) any |= Engine.Deliver(t.go, methodName, value);
             Receivers(any, methodName, options);
         }
         public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            if (!activeInHierarchy) return;
-            bool any = false;
-            for (Transform t = tr; t != null; t = t.parentT) any |= Engine.Deliver(t.go, methodName, value);
-            Receivers(any, methodName, options);
-        }
 
         static void Receivers(bool any, string methodName, SendMessageOptions options)
         {

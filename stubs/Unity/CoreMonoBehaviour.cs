@@ -17,7 +17,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
@@ -37,19 +36,14 @@ namespace UnityEngine
         {
             MethodInfo m = Engine.FindMethod(GetType(), methodName, value);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            object[] args = m.GetParameters().Length == 0 ? null : new[] { value };
-            return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);
+            return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, Engine.Args(m, value)), methodName);
         }
 
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.owner == this && c.methodName == methodName);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.owner == this && c.root == routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
 
-        public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation(this, methodName, time, -1));
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.invokes.Add(new Engine.Invocation(this, methodName, time, repeatRate));
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
+        public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation(this, methodName, time));
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.methodName == methodName);
-        public bool IsInvoking() => Engine.invokes.Exists(i => i.owner == this);
         public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.owner == this && i.methodName == methodName);
     }
 
@@ -63,13 +57,11 @@ namespace UnityEngine
         {
             internal readonly MonoBehaviour owner;
             internal readonly string methodName;
-            internal readonly float rate;
-            internal double due;
-            internal Invocation(MonoBehaviour owner, string methodName, float delay, float rate)
+            internal readonly double due;
+            internal Invocation(MonoBehaviour owner, string methodName, float delay)
             {
                 this.owner = owner;
                 this.methodName = methodName;
-                this.rate = rate;
                 due = time + delay;
             }
         }
@@ -83,7 +75,7 @@ namespace UnityEngine
                 Debug.LogWarning("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { owner = mb, root = routine, methodName = methodName };
+            Coroutine co = new Coroutine { owner = mb, methodName = methodName };
             co.stack.Push(routine);
             coroutines.Add(co);
             Resume(co);
@@ -134,19 +126,17 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        // Due invokes in time order, each at most once a frame; they go on while the script is disabled or its object inactive.
+        // Due invokes in time order; they go on while the script is disabled or its object inactive.
         static void RunInvokes()
         {
             List<Invocation> due = invokes.FindAll(i => i.due <= time + Eps);
             due.Sort((a, b) => a.due.CompareTo(b.due));
             foreach (Invocation i in due)
             {
-                if (!invokes.Contains(i)) continue;
-                if (i.owner.destroyed) { invokes.Remove(i); continue; }
-                if (i.rate >= 0) i.due += Math.Max(i.rate, FrameTime / 2); else invokes.Remove(i);
+                if (!invokes.Remove(i) || i.owner.destroyed) continue;
                 MethodInfo m = FindMethod(i.owner.GetType(), i.methodName, null);
                 if (m == null) { Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.methodName + " couldn't be called."); continue; }
-                Call(m, i.owner, m.GetParameters().Length == 0 ? null : new object[1]);
+                Call(m, i.owner, Args(m, null));
             }
         }
     }

@@ -22,10 +22,11 @@ namespace UnityEngine
             if (!cache.TryGetValue(key, out Object found))
             {
                 string file = prefab || type == typeof(TextAsset) ? FindFile(path) : null;
-                if (file != null && prefab && file.EndsWith(".txt") && IsObjectText(File.ReadAllText(file)))
-                    found = Engine.ParseObjects(File.ReadAllText(file), true)[0];
-                else if (file != null && (type == typeof(TextAsset) || type == typeof(Object)))
-                    found = new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
+                string text = file == null ? null : File.ReadAllText(file);
+                if (text != null && prefab && file.EndsWith(".txt") && IsObjectText(text))
+                    found = Engine.ParseObjects(text, true)[0];
+                else if (text != null && (type == typeof(TextAsset) || type == typeof(Object)))
+                    found = new TextAsset { name = Path.GetFileName(path), text = text };
                 else if (!prefab && type != typeof(TextAsset) && !type.IsAbstract)
                     found = Engine.Blank(type, Path.GetFileName(path));
                 if (found != null) cache[key] = found;
@@ -215,9 +216,7 @@ namespace UnityEngine
             if (t == typeof(bool)) return bool.Parse(s);
             if (t.IsEnum) return Enum.Parse(t, s, true);
             if (t.IsPrimitive || t == typeof(decimal)) return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
-            if (t == typeof(object)) return s;
             string[] parts = s.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (t == typeof(Quaternion) && parts.Length == 3) return Quaternion.Euler((Vector3)Convert(s, typeof(Vector3), tops, line));
             foreach (ConstructorInfo c in t.GetConstructors())
             {
                 ParameterInfo[] ps = c.GetParameters();
@@ -245,8 +244,7 @@ namespace UnityEngine
                 {
                     string item = raw.Trim();
                     int star = item.LastIndexOf('*'), count = 1;
-                    if (elem != typeof(string) && star > 0 && int.TryParse(item.Substring(star + 1), out count)) item = item.Substring(0, star);
-                    else count = 1;
+                    if (elem != typeof(string) && star > 0 && int.TryParse(item.Substring(star + 1), out int n)) { count = n; item = item.Substring(0, star); }
                     for (int i = 0; i < count; i++) items.Add(Convert(item, elem, tops, line));
                 }
             if (t.IsArray)

@@ -46,7 +46,6 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-        public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
 
         // Keeps the world position, rotation and scale when asked, as Unity's parent setter does.
         public void SetParent(Transform p, bool worldPositionStays = true)
@@ -92,7 +91,6 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() => parentT != null ? parentT.children.IndexOf(this) : Engine.roots.IndexOf(go);
         public void SetSiblingIndex(int index)
         {
             if (parentT != null) Move(parentT.children, this, index);

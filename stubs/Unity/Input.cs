@@ -15,6 +15,5 @@ namespace UnityEngine
     {
         public static int touchCount => Engine.Touches.Count;
         public static Touch GetTouch(int index) => Engine.Touches[index];
-        public static Touch[] touches => Engine.Touches.ToArray();
     }
 }

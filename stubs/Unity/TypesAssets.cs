@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: assets and media (Sprite, Texture2D pixels, Material, Renderer, AudioClip, AudioSource, ParticleSystem).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -14,8 +13,8 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public int width { get; set; }
+        public int height { get; set; }
         public FilterMode filterMode = FilterMode.Bilinear;
     }
 
@@ -63,17 +62,12 @@ namespace UnityEngine
 
     public class AudioClip : Object { }
 
-    // Plays nothing; records what would be heard (AudioSource.Heard).
+    // Plays nothing: there is no sound here.
     public class AudioSource : Behaviour
     {
-        public static readonly List<string> Heard = new List<string>();
         public AudioClip clip;
-        public float volume = 1f;
         public bool mute, loop;
-        public void Play()
-        {
-            if (clip != null && !mute) Heard.Add(clip.name);
-        }
+        public void Play() { }
         public void Stop() { }
         public void Pause() { }
     }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: colliders, raycasts against collider bounds, and OnTriggerEnter2D detection.
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -22,13 +21,12 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset = Vector2.zero;
         protected Collider2D()
         {
             if (!Engine.Updaters.Contains(Physics2D.CheckTriggers)) Engine.Updaters.Add(Physics2D.CheckTriggers);
         }
         public abstract Bounds bounds { get; }
-        internal Vector2 worldCenter => transform.position + transform.rotation * Vector3.Scale(transform.lossyScale, offset);
+        internal Vector2 worldCenter => transform.position;
     }
 
     public class BoxCollider2D : Collider2D
@@ -38,7 +36,7 @@ namespace UnityEngine
         {
             get
             {
-                Bounds b = Physics.WorldBox(transform, offset, size);
+                Bounds b = Physics.WorldBox(transform, Vector3.zero, size);
                 b.center = new Vector3(b.center.x, b.center.y, 0);
                 b.extents = new Vector3(b.extents.x, b.extents.y, 0);
                 return b;
@@ -102,8 +100,7 @@ namespace UnityEngine
             float tmin = 0, tmax = maxDistance;
             for (int i = 0; i < 3; i++)
             {
-                float oi = i == 0 ? o.x : i == 1 ? o.y : o.z, di = i == 0 ? d.x : i == 1 ? d.y : d.z;
-                float li = i == 0 ? lo.x : i == 1 ? lo.y : lo.z, hi_ = i == 0 ? hi.x : i == 1 ? hi.y : hi.z;
+                float oi = o[i], di = d[i], li = lo[i], hi_ = hi[i];
                 if (Math.Abs(di) < 1e-9f)
                 {
                     if (oi < li || oi > hi_) return -1;
@@ -142,7 +139,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>(new PairComparer());
+        static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
         internal static readonly Action CheckTriggers = CheckTriggersNow;
 
         static List<Collider2D> Enabled(bool raycast) => Physics.Live<Collider2D>(raycast).FindAll(c => c.enabled);
@@ -213,7 +210,7 @@ namespace UnityEngine
         static void CheckTriggersNow()
         {
             List<Collider2D> all = Enabled(false);
-            HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>(new PairComparer());
+            HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             List<(Collider2D, Collider2D)> entered = new List<(Collider2D, Collider2D)>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
@@ -232,11 +229,5 @@ namespace UnityEngine
             }
         }
         static bool Live(Collider2D c) => c != null && c.enabled && c.gameObject.activeInHierarchy;
-
-        sealed class PairComparer : IEqualityComparer<(Collider2D, Collider2D)>
-        {
-            public bool Equals((Collider2D, Collider2D) p, (Collider2D, Collider2D) q) => ReferenceEquals(p.Item1, q.Item1) && ReferenceEquals(p.Item2, q.Item2);
-            public int GetHashCode((Collider2D, Collider2D) p) => RuntimeHelpers.GetHashCode(p.Item1) * 31 + RuntimeHelpers.GetHashCode(p.Item2);
-        }
     }
 }
