@@ -67,9 +67,11 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool mute, loop;
-        public void Play() { }
-        public void Stop() { }
-        public void Pause() { }
+        // Nothing sounds: a play or a stop is only recorded.
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
     }
 
     // Alive for `duration` seconds of game time from when it was enabled.
