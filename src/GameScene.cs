@@ -252,6 +252,7 @@ public class GameScene : MonoBehaviour
         // as string keys. Their ranges must stay within those enums.
         notify(string.Format(GameManager.Instance.getString("the room is {0}"), GameManager.Instance.getString(((TempEnum)GameManager.Instance.getGame("temperature")).ToString())));
         notify(string.Format(GameManager.Instance.getString("the fire is {0}"), GameManager.Instance.getString(((FireEnum)GameManager.Instance.getGame("fire")).ToString())));
+        setTitle();
 
     }
 

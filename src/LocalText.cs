@@ -23,7 +23,7 @@ public class LocalText : MonoBehaviour {
 	
 	void OnEnable () {
 		if(tanslateText){
-			label.text = pre + GameManager.Instance.getString(label.text) + tail;
+			label.text = pre + GameManager.Instance.getString(english) + tail;
 		}
 	}
 	

@@ -35,8 +35,9 @@ public class RoomJobsTests
     [Fact]
     public void J07_fire_and_warmth()
     {
-        string output = Run(Save("", "{'wood':20}"), "click Play", "wait 2", "click lightBtn", "wait 9",
+        string output = Run(Save("", "{'wood':20}"), "click Play", "wait 2", "show", "click lightBtn", "wait 9",
             "click stokeBtn", "click stokeBtn", "wait 130", "show", "wait 190", "show");
+        Assert.Equal("A Dark Room", Values(output, Room + "RoomText").First());
         // Light 5 and one stoke 1 (the second tap falls in the cooldown), then the forest's 4.
         Assert.Equal("18", Last(output, Room + Stores + "wood/Num"));
         Assert.Equal("A Firelit Room", Last(output, Room + "RoomText"));
@@ -48,6 +49,10 @@ public class RoomJobsTests
         Assert.Contains("|the room is hot|", log);
         // 300 s after the stoke the fire cools one step, and the room follows.
         Assert.EndsWith("|the fire is burning|the room is warm", log);
+
+        // A save with the fire lit opens as a firelit room.
+        output = Run(Save(",'room':1,'level':3,'fire':4,'temperature':4", "{'wood':50}"), "click Play", "wait 1", "show");
+        Assert.Equal(new[] { "A Firelit Room" }, Values(output, Room + "RoomText"));
     }
 
     [Fact]

@@ -74,9 +74,12 @@ public class TitleJobsTests
         Assert.Contains("Splash/settingPopup/Child/Launguagetext: français", after);
         Assert.Contains("Splash/settingPopup/Child/Close/Label: fermer", after);
 
-        output = Run(save, "show", "click Settings", "show");
+        output = Run(save, "show", "click sound", "wait 0.1", "show", "click Soundpopup/Child/Close", "click Settings", "show",
+            "click English", "click settingPopup/Child/Close", "click sound", "wait 0.1", "show");
         Assert.Contains("scene Title\nSplash/Play/Label: jouer", output);
         Assert.Contains("Launguagetext: français", output);
+        // The sound popup, shown in French and hidden during the switch back, reads English when shown again.
+        Assert.Equal(new[] { "musique", "music" }, Values(output, "Splash/Soundpopup/Child/Music/Label"));
     }
 
     [Fact]
