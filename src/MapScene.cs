@@ -73,6 +73,8 @@ public class MapScene : MonoBehaviour
 		public void gotoHome (GameObject obj)
 		{
 				GameManager.Instance.activeModule = ActiveModule.Path;
+				// The pack taken out of stores at embark goes back unused.
+				GameManager.Instance.addStoreM (GameManager.Instance.outfit);
 				Resources.UnloadUnusedAssets ();
 				System.GC.Collect ();
 				Application.LoadLevel ("Game");

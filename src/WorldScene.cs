@@ -2371,6 +2371,9 @@ public class WorldScene : World
 			if(g.name == "map")
 			{
 				goHome(false);
+				// The kept pack leaves the stores again, as at embark, since the map goes on to the next trip.
+				foreach(string o in GameManager.Instance.outfit.Keys)
+					GameManager.Instance.addStore(o, -GameManager.Instance.getOutfit(o));
 				Application.LoadLevel("Map");
 			}
 			else if(g.name == "home")

@@ -98,7 +98,8 @@ public class CombatJobsTests
         string save = Decent();
         string output = Play(save, Fight, "@RfDfDfDfDfRfRfR", "click worldEventPopUp/Child/buttons/enter;wait 0.5;" + Fight,
             "click worldEventPopUp/Child/buttons/continue;wait 2;show;click BossClearPopup/Child/map;wait 1",
-            "click BossClearPopup/Child/map;wait 2;show;click StageBtn1;wait 1;show");
+            "click BossClearPopup/Child/map;wait 2;show;click StageBtn1;wait 1;show",
+            "click StagePopup/Child/Close;click StageBtn2;wait 1;click Go;wait 3", "@RfLf");
         string score = System.Text.RegularExpressions.Regex.Match(output, "BossClearPopup/Child/Score/score: (\\d+)").Groups[1].Value;
         Assert.Equal("48", score);                                               // tiles seen
         Assert.Contains("%   stage is cleared.", output);
@@ -112,5 +113,10 @@ public class CombatJobsTests
         Assert.Contains("\"highstage\":2", PlayerPrefs.GetString("game", ""));
         Assert.Equal(1, EncryptedPlayerPrefs.GetInt("Star_1", 0));               // 48 of 225 tiles seen: one star
         Engine.Reset();
+        // Stage 2 started from the map and came home with nothing found: 3 cured meat and 3 bullets were used on
+        // stage 1, the rest of the kept pack is banked once.
+        Assert.Contains("scene Game", After(output, "scene World"));
+        var stores = Saved(save, "stores");
+        Assert.Equal(new object[] { 17L, 1L, 1L, 17L }, new[] { "cured meat", "iron sword", "rifle", "bullets" }.Select(k => stores[k]));
     }
 }

@@ -58,8 +58,9 @@ public class ExploreJobsTests
     [Fact]
     public void J18_stage_map_shows_unlocked_stages_and_the_stage_popup()
     {
-        string save = HostRun.NewSave(new Dictionary<string, object> { { "game", Game + ",\"highstage\":3,\"currentstage\":2}" }, { "stores", "{\"compass\":1}" } },
-            new Dictionary<string, object> { { "HighScore_1", 1234 }, { "Star_1", 3 } });
+        string save = HostRun.NewSave(new Dictionary<string, object> { { "game", Game + ",\"highstage\":3,\"currentstage\":2}" },
+            { "stores", "{\"compass\":1,\"cured meat\":10}" } },
+            new Dictionary<string, object> { { "HighScore_1", 1234 }, { "Star_1", 3 }, { "outfit", "{\"cured meat\":3}" } });
         string output = Run(save, "click Play", "wait 3", "click pathTap", "wait 2", "click EmbarkBtn", "wait 2", "show",
             "click StageBtn4", "wait 1", "show", "click StageBtn2", "wait 1", "show", "click StagePopup/Child/Close",
             "click StageBtn1", "wait 1", "show", "click Home", "wait 2", "show", "click EmbarkBtn", "wait 2",
@@ -76,6 +77,8 @@ public class ExploreJobsTests
         Assert.Contains("GameScene/PathScene/PathText: A Dusty Path", home);
         Assert.Contains("scene World", home);
         Assert.Equal(1L, Saved(save, "game")["currentstage"]);
+        // Home from the map put the pack back, so the second embark took out the same 3 again.
+        Assert.Equal(7L, Saved(save, "stores")["cured meat"]);
     }
 
     [Fact]
