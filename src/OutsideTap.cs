@@ -138,6 +138,7 @@ public class OutsideTap : MonoBehaviour
                 updateWorkersView();
             }
         }
+        updateVillageIncome();
     }
 
     // check has worker in a building 
@@ -213,6 +214,7 @@ public class OutsideTap : MonoBehaviour
                 imgfile = "arrival5_booming";
             }
             GameManager.Instance.addGame("population", addPeople);
+            updateVillageIncome();
 			
             EventParam eventparam = new EventParam {
                 title 	 = "The Visitor",

@@ -69,6 +69,22 @@ public class OutsideJobsTests
     }
 
     [Fact]
+    public void J15_a_loaded_village_and_new_arrivals_earn_without_the_workers_view()
+    {
+        // Two gatherers and two hunters, three ticks.
+        string output = Run(Save(",'population':4", "{'wood':50,'meat':10}", "{'hut':1,'lodge':1}", "{'hunter':2,'trapper':0}"),
+            "click Play", "wait 1", "click outsideTap", "wait 35", "show");
+        Assert.Equal("56", Values(output, Stores + "wood/Num").Last());
+        Assert.Equal("3", Values(output, Stores + "fur/Num").Last());
+        Assert.Equal("13", Values(output, Stores + "meat/Num").Last());
+
+        // Five arrive in an empty village after about 65 s and gather 5 wood a tick from then on.
+        output = Run(Save(",'population':0", "{'wood':100}", "{'hut':2}"), "click Play", "wait 3", "click outsideTap", "wait 100", "show");
+        Assert.Contains("village/villageView/Title/pop: pop 5/8", output);
+        Assert.Equal("115", Values(output, Stores + "wood/Num").Last());
+    }
+
+    [Fact]
     public void Worker_income_does_not_double_after_Game_loads_again()
     {
         string output = Run(Save(",'population':8", "{'wood':100}", "{'hut':2,'lodge':1}"),
@@ -98,10 +114,11 @@ public class OutsideJobsTests
     [Fact]
     public void J16_beast_attack_kills_workers_first_over_the_living_and_gives_its_reward()
     {
-        string output = Run(Save(",'population':6", "{'wood':100}", "{}", "{'hunter':2,'trapper':3}"),
+        // Tanners with no fur earn nothing, so the fur shown is the reward's alone.
+        string output = Run(Save(",'population':6", "{'wood':100}", "{}", "{'tanner':2,'trapper':3}"),
             "click Play", "wait 3", "click outsideTap", "wait 250", "show", "click eventPopUp/Child/buttons/go home", "wait 1", "show");
         Assert.Contains("eventPopUp/Child/Title/Text: A Beast Attack", output);
-        Assert.Equal("0", Values(output, Workers + "hunter/name/num").Last());
+        Assert.Equal("0", Values(output, Workers + "tanner/name/num").Last());
         Assert.Equal("1", Values(output, Workers + "trapper/name/num").Last());
         Assert.Equal("100", Values(output, Stores + "fur/Num").Last());
         Assert.Equal("10", Values(output, Stores + "teeth/Num").Last());
