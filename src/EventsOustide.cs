@@ -108,10 +108,10 @@ public class EventsOustide {
 			notification = "a fire has started",
 			blink = true,
 			onLoad = () => {
-				// One hut is removed per fire; the isAvailable check ensures at least one exists.
-				GameManager.Instance.addBuilding("hut", -1);
 				// Exactly four villagers die regardless of how many lived in the destroyed hut.
 				killVillagers(4);
+				// One hut is removed per fire; the isAvailable check ensures at least one exists.
+				GameManager.Instance.addBuilding("hut", -1);
 				GameManager.Instance.gameScene.updatebuildpopup("build");
 			},
 			buttons = new Dictionary<string, Buttons> {
@@ -310,10 +310,10 @@ public class EventsOustide {
 		eventThief.title = "The Thief";
 		eventThief.imagefile = "outside1_the_thief";
 		// The thief event goes into the Global list and can fire at Home as well as Outside. It
-		// stays available while the thieves key exists in the game data.
+		// stays available while the thieves flag in the game data is above 0.
 		eventThief.isAvailable = () => {
 			return (GameManager.Instance.activeModule == ActiveModule.Home || GameManager.Instance.activeModule == ActiveModule.Outside)
-				&& GameManager.Instance.game.ContainsKey("thieves");
+				&& GameManager.Instance.getGame("thieves") > 0;
 		};
 		
 		var scene_thief = new Dictionary<string, scenesParam> ();
@@ -342,10 +342,10 @@ public class EventsOustide {
 			},
 			onLoad = () => 
 			{
-			    // Both endings clear the thieves flag, zero its income and save the game data. The
-			    // ContainsKey guard skips this when the flag is already gone.
+			    // Both endings set the thieves flag to 0, zero its income and save the game data. The
+			    // key stays, so the stores check never starts the thieves again.
 			    if (GameManager.Instance.game.ContainsKey("thieves")) {
-			        GameManager.Instance.game.Remove("thieves");
+			        GameManager.Instance.game["thieves"] = 0;
 			        GameManager.Instance.gameScene.setIncome("thieves", 0);
 			        PlayerPrefs.SetString("game", Json.Serialize(GameManager.Instance.game));
 			    }
@@ -369,7 +369,7 @@ public class EventsOustide {
 			onLoad = () => 
 			{
 			    if (GameManager.Instance.game.ContainsKey("thieves")) {
-			        GameManager.Instance.game.Remove("thieves");
+			        GameManager.Instance.game["thieves"] = 0;
 			        GameManager.Instance.gameScene.setIncome("thieves", 0);
 			        PlayerPrefs.SetString("game", Json.Serialize(GameManager.Instance.game));
 			    }

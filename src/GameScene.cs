@@ -191,7 +191,7 @@ public class GameScene : MonoBehaviour
 
         // The builder's and the thieves' incomes run on this scene, so each load starts them again.
         if (GameManager.Instance.getGame("level") > 3) setIncome("builder", 10, new Dictionary<string, float>() { { "wood", 2 } });
-        if (GameManager.Instance.game.ContainsKey("thieves")) startThieves();
+        if (GameManager.Instance.getGame("thieves") > 0) startThieves();
 
         // At level 1, a negative wood count is reset to 0 and the forest unlock is scheduled
         // again.

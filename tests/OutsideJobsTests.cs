@@ -112,6 +112,17 @@ public class OutsideJobsTests
     }
 
     [Fact]
+    public void J16_a_fire_takes_a_hut_and_exactly_four_villagers()
+    {
+        // One arrival fills the two huts at about 65 s; the fire comes at about 215 s.
+        string output = Run(Save(",'population':7", "{'wood':300}", "{'hut':2}"), "click Play", "wait 3", "click outsideTap",
+            "wait 100", "click eventPopUp/Child/buttons/accept", "wait 150", "show");
+        Assert.Contains("eventPopUp/Child/descriptions/eventlog(Clone): all residents in the hut perished in the fire.", output);
+        Assert.Equal("pop 4/4", Values(output, "GameScene/OutsideScene/Inventory/Items/ItemsTable/village/villageView/Title/pop").Last());
+        Assert.Equal("1", Values(output, "GameScene/OutsideScene/Inventory/Items/ItemsTable/village/villageView/villagePanel/villageTable/hut/Num").Last());
+    }
+
+    [Fact]
     public void J16_beast_attack_kills_workers_first_over_the_living_and_gives_its_reward()
     {
         // Tanners with no fur earn nothing, so the fur shown is the reward's alone.
@@ -129,11 +140,16 @@ public class OutsideJobsTests
     public void J16_thieves_hang_returns_the_goods_and_spare_gives_stealthy()
     {
         string save = Save(",'world':1", "{'wood':6000,'fur':100,'meat':100,'compass':1}");
-        string output = Run(save, "click Play", "wait 3", "click outsideTap", "wait 250", "show", "click eventPopUp/Child/buttons/hang him", "wait 5", "show");
+        string output = Run(save, "click Play", "wait 3", "click outsideTap", "wait 250", "show", "click eventPopUp/Child/buttons/hang him", "wait 5", "show",
+            "click eventPopUp/Child/buttons/leave", "wait 30", "show");
         Assert.Contains("QuestTable/Log_3: a thief is caught", output);
-        Assert.Equal(new[] { "5,750", "6,000" }, Values(output, Stores + "wood/Num"));
-        Assert.Equal(new[] { "0", "100" }, Values(output, Stores + "fur/Num"));
+        Assert.Equal(new[] { "5,750", "6,000", "6,000" }, Values(output, Stores + "wood/Num"));
+        Assert.Equal(new[] { "0", "100", "100" }, Values(output, Stores + "fur/Num"));
         Assert.Contains("the point is made. in the next few days, the missing supplies are returned.", output);
+        // Dealt with, the thieves stay gone after a restart too, though wood is still above 5000.
+        output = Run(save, "click Play", "wait 3", "click outsideTap", "wait 30", "show");
+        Assert.Equal("6,000", Values(output, Stores + "wood/Num").Last());
+        Assert.Empty(Saved(save, "stolen"));
 
         output = Run(Save(",'world':1", "{'wood':6000,'fur':100,'meat':100,'compass':1}"), "click Play", "wait 3", "click outsideTap", "wait 250",
             "click eventPopUp/Child/buttons/spare him", "wait 1", "click eventPopUp/Child/buttons/leave", "click pathTap", "wait 3", "show");
