@@ -627,6 +627,7 @@ public class GameScene : MonoBehaviour
                                 child.transform.Find("Title").GetComponent<LocalText>().changeText("baited trap");
                                 num.SetInitNum(bait > trap ? (int)trap : (int)bait);
                             }
+                            else child.transform.Find("Title").GetComponent<LocalText>().changeText(key);
                         }
 
 
@@ -1181,6 +1182,7 @@ public class GameScene : MonoBehaviour
             if (name != builderView.transform.Find("Title/text").GetComponent<LocalText>().english)
             {
                 builderView.transform.Find("Title/text").GetComponent<LocalText>().changeText(name);
+                Utils.DestroyAllChild(builderTable.transform);
                 switch (name)
                 {
                     case "build":

@@ -48,9 +48,9 @@ public class IncreasingNum : MonoBehaviour {
 		if(label==null){
 			label = GetComponent<UILabel>();
 		}		
-		// Starts from the number shown; the label must hold an integer, optionally with commas, or
-		// Parse throws.
-		CurrentNum = DisplayNum = int.Parse(label.text.Replace(",",string.Empty));
+		// Starts from the number shown; the label must hold an integer, optionally with commas or
+		// the locale's group separators, or Parse throws.
+		CurrentNum = DisplayNum = int.Parse(label.text.Replace(",",string.Empty), System.Globalization.NumberStyles.Integer | System.Globalization.NumberStyles.AllowThousands);
 		ToNum = _num;
 		rate = 0.01f;
 	}

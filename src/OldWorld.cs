@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 
 public class OTTile {
 	public int index;
@@ -178,8 +179,8 @@ public class World : MonoBehaviour {
 								// and ends up in the error popup below.
 								string[] _isAvailable = isavail.Split('&');
 								for(int i =0;i<_isAvailable.Length;i++){
-								if (_isAvailable[i].Contains("min")){min=float.Parse(_isAvailable[i].Split('=')[1]);}
-								if (_isAvailable[i].Contains("max")){max=float.Parse(_isAvailable[i].Split('=')[1]);}
+								if (_isAvailable[i].Contains("min")){min=float.Parse(_isAvailable[i].Split('=')[1], CultureInfo.InvariantCulture);}
+								if (_isAvailable[i].Contains("max")){max=float.Parse(_isAvailable[i].Split('=')[1], CultureInfo.InvariantCulture);}
 								if (_isAvailable[i].Contains("terrain")){terrain=_isAvailable[i].Split('=')[1];}
 								
 								}
@@ -190,7 +191,7 @@ public class World : MonoBehaviour {
 								// never on the village tile itself.
 								_eventParam.isAvailable = () => {return (getDistance() > min && getDistance() <=max && getTerrain()==getTerrainSymbol(terrain));};
 								_eventParam.scenes = new Dictionary<string,scenesParam>();
-								scenesParam _scene = new scenesParam{combat = true, enemy =reader.GetAttribute("enemy"),deathMessage =reader.GetAttribute("deathMessage"),damage= int.Parse(reader.GetAttribute("damage")), hit = float.Parse(reader.GetAttribute("hit")),attackDelay = float.Parse(reader.GetAttribute("attackDelay")), health = int.Parse(reader.GetAttribute("health")), notification = reader.GetAttribute("notification"),loot = new Dictionary<string,lootParam>() };
+								scenesParam _scene = new scenesParam{combat = true, enemy =reader.GetAttribute("enemy"),deathMessage =reader.GetAttribute("deathMessage"),damage= int.Parse(reader.GetAttribute("damage")), hit = float.Parse(reader.GetAttribute("hit"), CultureInfo.InvariantCulture),attackDelay = float.Parse(reader.GetAttribute("attackDelay"), CultureInfo.InvariantCulture), health = int.Parse(reader.GetAttribute("health")), notification = reader.GetAttribute("notification"),loot = new Dictionary<string,lootParam>() };
 								_scene.ranged = israngedEnemy(_scene.enemy);
 								string loot= reader.GetAttribute("loot");
 								// Each loot line has the form "name:min=1&max=3&chance=0.5". A
@@ -204,9 +205,9 @@ public class World : MonoBehaviour {
 								lootParam _lootparam= new lootParam();
 								string[] _lootrange = _lootparams[1].Split('&');
 								for(int j =0;j<_lootrange.Length;j++){
-								if (_lootrange[j].Contains("min")){_lootparam.min=float.Parse(_lootrange[j].Split('=')[1]);}
-								if (_lootrange[j].Contains("max")){_lootparam.max=float.Parse(_lootrange[j].Split('=')[1]);}
-								if (_lootrange[j].Contains("chance")){_lootparam.chance=float.Parse(_lootrange[j].Split('=')[1]);}
+								if (_lootrange[j].Contains("min")){_lootparam.min=float.Parse(_lootrange[j].Split('=')[1], CultureInfo.InvariantCulture);}
+								if (_lootrange[j].Contains("max")){_lootparam.max=float.Parse(_lootrange[j].Split('=')[1], CultureInfo.InvariantCulture);}
+								if (_lootrange[j].Contains("chance")){_lootparam.chance=float.Parse(_lootrange[j].Split('=')[1], CultureInfo.InvariantCulture);}
 								
 								}
 								_scene.loot.Add(_lootparams[0],_lootparam);
@@ -277,8 +278,8 @@ public class World : MonoBehaviour {
 												_scene.combat = true;
 												_scene.ranged = israngedEnemy(_scene.enemy);
 												_scene.damage= int.Parse(reader.GetAttribute("damage"));
-												_scene.hit = float.Parse(reader.GetAttribute("hit"));
-												_scene.attackDelay=float.Parse(reader.GetAttribute("attackDelay"));
+												_scene.hit = float.Parse(reader.GetAttribute("hit"), CultureInfo.InvariantCulture);
+												_scene.attackDelay=float.Parse(reader.GetAttribute("attackDelay"), CultureInfo.InvariantCulture);
 												_scene.health=int.Parse(reader.GetAttribute("health"));
 										}
 										string loot= reader.GetAttribute("loot");
@@ -295,9 +296,9 @@ public class World : MonoBehaviour {
 										lootParam _lootparam= new lootParam();
 										string[] _lootrange = _lootparams[1].Split('&');
 										for(int j =0;j<_lootrange.Length;j++){
-										if (_lootrange[j].Contains("min")){_lootparam.min=float.Parse(_lootrange[j].Split('=')[1]);}
-										if (_lootrange[j].Contains("max")){_lootparam.max=float.Parse(_lootrange[j].Split('=')[1]);}
-										if (_lootrange[j].Contains("chance")){_lootparam.chance=float.Parse(_lootrange[j].Split('=')[1]);}
+										if (_lootrange[j].Contains("min")){_lootparam.min=float.Parse(_lootrange[j].Split('=')[1], CultureInfo.InvariantCulture);}
+										if (_lootrange[j].Contains("max")){_lootparam.max=float.Parse(_lootrange[j].Split('=')[1], CultureInfo.InvariantCulture);}
+										if (_lootrange[j].Contains("chance")){_lootparam.chance=float.Parse(_lootrange[j].Split('=')[1], CultureInfo.InvariantCulture);}
 										
 										}
 										_scene.loot.Add(_lootparams[0],_lootparam);
@@ -357,7 +358,7 @@ public class World : MonoBehaviour {
 											string[] costitems = param[j].Split(':')[1].Split('&');
 											for(int k=0;k<costitems.Length;k++){
 											string[] item = costitems[k].Split('=');
-											_button.cost.Add(item[0], float.Parse(item[1]));
+											_button.cost.Add(item[0], float.Parse(item[1], CultureInfo.InvariantCulture));
 											}
 											}
 									else if (param[j].Contains("nextScene"))
@@ -367,7 +368,7 @@ public class World : MonoBehaviour {
 											string[] weights = param[j].Split(':')[1].Split('&');
 											for(int k=0;k<weights.Length;k++){
 											string weightedButton= weights[k].Split('=')[0];
-											float weight = float.Parse(weights[k].Split('=')[1]);
+											float weight = float.Parse(weights[k].Split('=')[1], CultureInfo.InvariantCulture);
 											_button.nextScene.Add(weightedButton, weight);
 											
 											}

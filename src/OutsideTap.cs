@@ -409,7 +409,7 @@ public class OutsideTap : MonoBehaviour
         {
             if (len > 1 && i > 0 && i < (len - 1))
             {
-                notify += ",";
+                notify += ", ";
             }
             else if (len > 1 && i == (len - 1))
             {

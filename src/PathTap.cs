@@ -297,7 +297,7 @@ public class PathTap : MonoBehaviour
 			EmbarkBtn.setDisable (true);
 		}
 
-		free.text = string.Format (GameManager.Instance.getString ("free {0}/{1}"), usedSpace, getCapacity ());
+		free.text = string.Format (GameManager.Instance.getString ("free {0}/{1}"), freeSpace, getCapacity ());
 	}
 
 

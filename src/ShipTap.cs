@@ -216,6 +216,6 @@ public class ShipTap : MonoBehaviour {
 	}
 	void linger(GameObject g ) {
 		LiftOffBtn.clearCooldown();
-		Destroy(g.transform.parent.parent.gameObject);
+		Destroy(g.transform.parent.parent.parent.gameObject);
 	}
 }

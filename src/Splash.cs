@@ -245,6 +245,7 @@ public class Splash : MonoBehaviour {
 				}
 			}
 			previous.Clear();
+			EncryptedPlayerPrefs.SetString("previousstores", "{}");
 		}
 	}
 

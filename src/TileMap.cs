@@ -51,8 +51,8 @@ public class TileMap {
             tileSet.imageSize = new IVector2(AtI(imgNode, "width"), AtI(imgNode, "height"));
 
             // Calculate tiles X and Y in tile set
-            tileSet.tilesXY = new Vector2(Mathf.Round((float)((tileSet.imageSize.x - tileSet.margin * 2) / (tileSet.tileSize.x + tileSet.spacing))),
-                                          Mathf.Round((float)((tileSet.imageSize.y - tileSet.margin * 2) / (tileSet.tileSize.y + tileSet.spacing))));
+            tileSet.tilesXY = new Vector2(Mathf.Round((float)(tileSet.imageSize.x - tileSet.margin * 2 + tileSet.spacing) / (tileSet.tileSize.x + tileSet.spacing)),
+                                          Mathf.Round((float)(tileSet.imageSize.y - tileSet.margin * 2 + tileSet.spacing) / (tileSet.tileSize.y + tileSet.spacing)));
 
             // tiles count
             int countTiles = (int)(tileSet.tilesXY.x * tileSet.tilesXY.y);

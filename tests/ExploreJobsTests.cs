@@ -47,7 +47,7 @@ public class ExploreJobsTests
         Assert.Contains(table + "cured meat/child/available/Num: 8", output);
         Assert.Contains(table + "iron sword/name/num: 1", output);   // one in stock
         Assert.Contains(table + "rifle/name/num: 0", output);        // 5 does not fit in 3.9 free
-        Assert.Contains("supplyView/free: free 6/10", output);
+        Assert.Contains("supplyView/free: free 3/10", output);         // 10 - 6.1 packed
         Assert.Contains("scene Map", output);
         var stores = Saved(save, "stores");
         Assert.Equal(8L, stores["cured meat"]);
@@ -98,6 +98,10 @@ public class ExploreJobsTests
         Assert.Contains("water: water 2", shows[3]);
         Assert.Contains("toast: dangerous to be", shows[3]);
         Assert.Contains("toast: safer here", shows[4]);
+
+        // A phone whose locale writes decimals with a comma still reads the stage data's dot decimals.
+        output = InLocale("fr_FR.UTF-8", () => Explore(Save("\"cured meat\":5"), Then(Steps("EE"), "show")));
+        Assert.Contains("Child/Title/Text: An Outpost", output);
     }
 
     [Fact]
@@ -136,6 +140,20 @@ public class ExploreJobsTests
         Assert.DoesNotContain("dropMenu", shows[4]);
         Assert.DoesNotContain("worldEventPopUp", shows[5]);                  // a used outpost opens nothing
         Assert.DoesNotContain("An Outpost", shows[5]);
+    }
+
+    [Fact]
+    public void J20_a_destroyed_village_hands_over_the_carried_over_stores_once()
+    {
+        var kept = Splash.storesMap.ToDictionary(p => p.store, p => (object)(p.store == "iron" ? 30 : 0));
+        string save = HostRun.NewSave(new Dictionary<string, object> { { "game", Game + ",\"highstage\":2}" },
+            { "stores", "{\"compass\":1}" }, { "perks", "{\"stealthy\":1}" } },     // stealthy: no fight on the way (seed 1)
+            new Dictionary<string, object> { { "outfit", "{\"cured meat\":8}" }, { "previousstores", kept } });
+        string output = Run(save, Then("click Play", "wait 3", "click pathTap", "wait 2", "click EmbarkBtn", "wait 2",
+            "click StageBtn2", "wait 1", "click Go", "wait 3", Steps("EEEEENN"), "show"));
+        Assert.Contains("Child/Title/Text: A Destroyed Village", output);
+        Assert.Equal(30L, Saved(save, "stores")["iron"]);
+        Assert.Empty(Saved(save, "previousstores", true));
     }
 
     [Fact]

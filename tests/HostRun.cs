@@ -45,6 +45,14 @@ public static class HostRun
         return output;
     }
 
+    // Runs the host under a locale, as on a phone set to that language.
+    public static string InLocale(string locale, System.Func<string> run)
+    {
+        System.Environment.SetEnvironmentVariable("LC_ALL", locale);
+        try { return run(); }
+        finally { System.Environment.SetEnvironmentVariable("LC_ALL", null); }
+    }
+
     // Every value shown for a label, oldest first.
     public static List<string> Values(string output, string path) =>
         output.Split('\n').Where(l => l.StartsWith(path + ": ")).Select(l => l.Substring(path.Length + 2)).ToList();

@@ -25,10 +25,15 @@ public class OutsideJobsTests
         Assert.Equal("116", Values(output, Stores + "wood/Num").Last());
         Assert.Contains("dry brush and dead branches litter the forest floor", output);
         // 3 traps and 1 bait roll 4 times; the one bait is used.
-        Assert.Contains(": the traps contain scattered teeth,bits of meat and scraps of fur\n", output);
+        Assert.Contains(": the traps contain scattered teeth, bits of meat and scraps of fur\n", output);
         Assert.Equal("0", Values(output, Stores + "bait/Num").Last());
         Assert.Equal("1", Values(output, Stores + "teeth/Num").Last());
         Assert.Equal("1", Values(output, Stores + "fur/Num").Last());
+
+        // A phone whose locale groups thousands with a space counts the wood up from what it shows.
+        output = InLocale("fr_FR.UTF-8", () => Run(Save("", "{'wood':1500}", "{'cart':1}"),
+            "click Play", "wait 3", "click outsideTap", "wait 1", "click GatherBtn", "wait 5", "show"));
+        Assert.EndsWith("516", Values(output, Stores + "wood/Num").Last());
     }
 
     [Fact]
