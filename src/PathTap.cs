@@ -201,7 +201,6 @@ public class PathTap : MonoBehaviour
 		}
 
 		int freeSpace = getFreeSpace ();
-		int usedSpace = 0;
 
 		foreach (string o in carryable.Keys)
 		{
@@ -216,9 +215,6 @@ public class PathTap : MonoBehaviour
 			t = supplyTable.transform.Find(o);
 			if (item.type == "tool" || item.type == "weapon") {
 				if (num > 0) {
-					// Used space is truncated per item, so it can read lower than the load that
-					// getFreeSpace counts; 3 bullets at 0.1 show as 0 used here.
-					usedSpace += (int)(curr * getWeight(o));
 					if (t == null) {
 						slot = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/supply"));
 						slot.transform.parent = supplyTable.transform;
