@@ -612,7 +612,7 @@ public class GameScene : MonoBehaviour
                         // and 0 bait leaves the plain trap count.
                         if (key == "trap")
                         {
-                            float trap = (float)GameManager.Instance.getBuilding("trap");
+                            float trap = GameManager.Instance.getBuilding("trap");
                             float bait = 0;
                             if (GameManager.Instance.stores.ContainsKey("bait"))
                             {
@@ -1732,9 +1732,9 @@ public class GameScene : MonoBehaviour
         //need to show room score on leader
         var score = (int)Splash.calculateScore();
 
-        GameManager.Instance.ToMobileNative("leader1", ((int)score).ToString());
+        GameManager.Instance.ToMobileNative("leader1", score.ToString());
 
-        GameManager.Instance.setGame("score", (int)score);
+        GameManager.Instance.setGame("score", score);
 
         // The production achievement needs a score above 3000 and is given once, guarded by the
         // "productionking" key.

@@ -17,7 +17,7 @@ public class LocalText : MonoBehaviour {
             GameManager.Instance.Launguage == SystemLanguage.Japanese.ToString() ||
             GameManager.Instance.Launguage == SystemLanguage.Chinese.ToString()) {
             // Korean, Japanese and Chinese shrink the font to 90%, e.g. 30 becomes 27.
-            label.fontSize = (int)((float)label.fontSize * 0.9f);
+            label.fontSize = (int)(label.fontSize * 0.9f);
         }
 	}
 	

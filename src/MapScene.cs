@@ -11,7 +11,7 @@ public class MapScene : MonoBehaviour
 
 		void Awake ()
 		{
-				AudioClip sound = (AudioClip)Resources.Load ("Sounds/dungeon", typeof(AudioClip)) as AudioClip;
+				AudioClip sound = Resources.Load ("Sounds/dungeon", typeof(AudioClip)) as AudioClip;
 				GameManager.Instance.Bg_sound (sound);
 
 				// Ten stages per map page, e.g. stage 23 gives page 2 and slot 3; stage 20 gives

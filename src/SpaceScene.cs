@@ -146,7 +146,7 @@ public class SpaceScene : MonoBehaviour
 		}
 
 
-		MoveMeter.text = ((float)((-1) * BgLayer.transform.localPosition.y)).ToString("#,##0");
+		MoveMeter.text = (-BgLayer.transform.localPosition.y).ToString("#,##0");
 
 		enemySpawnDelay -= Time.deltaTime;
 		if ( enemySpawnDelay <= 0 )

@@ -51,7 +51,7 @@ public class WorldScene : World
 
 	void Awake()
 	{
-		missSound = (AudioClip)Resources.Load("Sounds/miss", typeof(AudioClip)) as AudioClip;
+		missSound = Resources.Load("Sounds/miss", typeof(AudioClip)) as AudioClip;
 
 		LANDMARKS.Add("P", new tileParam{scene="outpost", label="An Outpost"});
 		LANDMARKS.Add("I", new tileParam{scene="ironmine", label="The Iron Mine"});
@@ -426,7 +426,7 @@ public class WorldScene : World
 		if(!dead)
 		{
 			GameManager.Instance.Effect_soundStop();
-			AudioClip pDeath = (AudioClip)Resources.Load("Sounds/pc_death", typeof(AudioClip)) as AudioClip;
+			AudioClip pDeath = Resources.Load("Sounds/pc_death", typeof(AudioClip)) as AudioClip;
 			GameManager.Instance.Effect_sound(pDeath);
 
 			GameManager.Instance.addGame("numDie",1);
@@ -587,7 +587,7 @@ public class WorldScene : World
 		
 		if(breathsound)
 		{
-			AudioClip breathNoise = (AudioClip)Resources.Load("Sounds/breath", typeof(AudioClip)) as AudioClip;
+			AudioClip breathNoise = Resources.Load("Sounds/breath", typeof(AudioClip)) as AudioClip;
 			GameManager.Instance.Effect_sound(breathNoise);
 		}
 		
@@ -675,7 +675,7 @@ public class WorldScene : World
 			int EncIndex = UnityEngine.Random.Range(0, Enc.Count);
 			startEvent(Enc[EncIndex]);
 
-			AudioClip fightStart = (AudioClip)Resources.Load("Sounds/battle_start", typeof(AudioClip)) as AudioClip;
+			AudioClip fightStart = Resources.Load("Sounds/battle_start", typeof(AudioClip)) as AudioClip;
 			GameManager.Instance.Effect_sound(fightStart);
 		}
 	}
@@ -771,7 +771,7 @@ public class WorldScene : World
 			{
 				key = "p_in";
 			}
-			AudioClip outpostIn = (AudioClip)Resources.Load("Sounds/" + key, typeof(AudioClip)) as AudioClip;
+			AudioClip outpostIn = Resources.Load("Sounds/" + key, typeof(AudioClip)) as AudioClip;
 			GameManager.Instance.Effect_sound(outpostIn);
 		}
 		
@@ -804,7 +804,7 @@ public class WorldScene : World
 				// and double alert sound.
 				if(reward.nextScene.ContainsKey("bossclear"))
 				{
-					AudioClip bossSound = (AudioClip)Resources.Load("Sounds/alert_boss", typeof(AudioClip)) as AudioClip;
+					AudioClip bossSound = Resources.Load("Sounds/alert_boss", typeof(AudioClip)) as AudioClip;
 				
 					StartCoroutine(Timer.Start(0.2f, false, delegate
 					{
@@ -989,7 +989,7 @@ public class WorldScene : World
 				}
 			}
 			
-			AudioClip snd = (AudioClip)Resources.Load("Sounds/" + sound, typeof(AudioClip)) as AudioClip;
+			AudioClip snd = Resources.Load("Sounds/" + sound, typeof(AudioClip)) as AudioClip;
 			GameManager.Instance.Effect_sound(snd);
 
 			float hitchance = scene.hit;
@@ -1228,7 +1228,7 @@ public class WorldScene : World
 		}
 		buttonBtn.cost = w.cost;
 		
-		AudioClip combatSound = (AudioClip)Resources.Load("Sounds/" + w.verb, typeof(AudioClip)) as AudioClip;
+		AudioClip combatSound = Resources.Load("Sounds/" + w.verb, typeof(AudioClip)) as AudioClip;
 		if(combatSound!=null)
 		{
 			// The grenade has no click sound; its throw is heard elsewhere.
@@ -1295,7 +1295,7 @@ public class WorldScene : World
 	{
 		if(GameManager.Instance.getOutfit("cured meat") > 0)		
 		{
-			AudioClip breathNoise = (AudioClip)Resources.Load("Sounds/eat", typeof(AudioClip)) as AudioClip;
+			AudioClip breathNoise = Resources.Load("Sounds/eat", typeof(AudioClip)) as AudioClip;
 			GameManager.Instance.Effect_sound(breathNoise);
 
 			GameManager.Instance.addOutfit("cured meat", -1);
@@ -1350,7 +1350,7 @@ public class WorldScene : World
 				drawFloatText("+"+medsHeal(), wandererT, true);
 			}
 			
-			AudioClip breathNoise = (AudioClip)Resources.Load("Sounds/eat", typeof(AudioClip)) as AudioClip;
+			AudioClip breathNoise = Resources.Load("Sounds/eat", typeof(AudioClip)) as AudioClip;
 			GameManager.Instance.Effect_sound(breathNoise);
 		}
 	}
@@ -1764,7 +1764,7 @@ public class WorldScene : World
 	{
 		Status fighterStatus = fighter.GetComponent<Status>();
 
-		fighter.Find("HP").GetComponent<HealthBar>().fillAmount = (float)fighterStatus.hp / (float)fighterStatus.maxHp;
+		fighter.Find("HP").GetComponent<HealthBar>().fillAmount = (float)fighterStatus.hp / fighterStatus.maxHp;
 		fighter.Find("HP/text").GetComponent<UILabel>().text = fighterStatus.hp + "/" + fighterStatus.maxHp;
 	}
 	
@@ -1836,7 +1836,7 @@ public class WorldScene : World
 			{
 				key = "golem_death";
 			}
-			AudioClip snd = (AudioClip)Resources.Load("Sounds/" + key, typeof(AudioClip)) as AudioClip;
+			AudioClip snd = Resources.Load("Sounds/" + key, typeof(AudioClip)) as AudioClip;
 			GameManager.Instance.Effect_sound(snd);
 		}));
 		
@@ -2303,7 +2303,7 @@ public class WorldScene : World
 		
 		// Stars depend on the share of explored tiles: above 80% gives three, above 60% two,
 		// otherwise one; e.g. 70 of 100 gives two.
-		float proper = (float)num / (float)GameManager.Instance.mask.Count;
+		float proper = (float)num / GameManager.Instance.mask.Count;
 		
 		BossClearPopup.transform.Find("Child/clear").GetComponent<UILabel>().text = string.Format("{0:P}   ", proper) + GameManager.Instance.getString("stage is cleared.");
 		
