@@ -619,8 +619,6 @@ public class GameScene : MonoBehaviour
                                 bait = GameManager.Instance.stores["bait"];
                             }
 
-                            float neww = trap - bait;
-                            neww = neww < 0 ? 0 : neww;
                             float baited = bait > trap ? trap : bait;
                             if (baited > 0)
                             {

@@ -2029,8 +2029,6 @@ public class WorldScene : World
 			button.transform.localPosition = Vector3.zero;
 			
 			btns.Reposition();
-			
-			loot = button.transform;
 		}
 		
 		// Subtracts directly from the outfit dictionary; num was capped at the held count when the
@@ -2062,7 +2060,7 @@ public class WorldScene : World
 			{
 				int num = btn.GetComponent<NGUIBtn>().numLeft;
 				num--;
-				btn.GetComponent<NGUIBtn>().numLeft = numLeft = num;
+				btn.GetComponent<NGUIBtn>().numLeft = num;
 				if(num == 0)
 				{
 					// Destroyed immediately rather than at frame end so Reposition below no longer
@@ -2076,9 +2074,6 @@ public class WorldScene : World
 				
 				GameManager.Instance.addOutfit(name,1);
 				updateSupplies();
-				
-				w = PathTap.getWeight(name);
-				f = PathTap.getFreeSpace();
 			}
 			else if(w > f  && numLeft > 0)
 			{
