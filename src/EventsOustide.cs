@@ -102,8 +102,8 @@ public class EventsOustide {
 		eventFire.imagefile = "village6_fire";
 		eventFire.isAvailable = () => GameManager.Instance.activeModule == ActiveModule.Outside && GameManager.Instance.getBuilding("hut") > 0;
 		
-		var t_scene = new Dictionary<string, scenesParam> ();
-		t_scene.Add("start", new scenesParam {
+		var sceneFire = new Dictionary<string, scenesParam> ();
+		sceneFire.Add("start", new scenesParam {
 			text = new string[]{"a fire rampages through one of the huts, destroying it.", "all residents in the hut perished in the fire."},
 			notification = "a fire has started",
 			blink = true,
@@ -126,7 +126,7 @@ public class EventsOustide {
 				}
 			}
 		});
-		eventFire.scenes = t_scene;
+		eventFire.scenes = sceneFire;
 		Outside.Add (eventFire);
 
 		//-------------------------------------------------------------
@@ -142,8 +142,8 @@ public class EventsOustide {
 			      && GameManager.Instance.getGame("population") < 50
 			      && GameManager.Instance.getStore("medicine") > 0;
 		
-		var t_scene_2 = new Dictionary<string, scenesParam> ();
-		t_scene_2.Add("start", new scenesParam {
+		var sceneSickness = new Dictionary<string, scenesParam> ();
+		sceneSickness.Add("start", new scenesParam {
 			text = new string[]{"a sickness is spreading through the village.", "medicine is needed immediately."},
 			blink = true,
 			buttons = new Dictionary<string, Buttons> {
@@ -167,7 +167,7 @@ public class EventsOustide {
 			}
 		});
 		
-		t_scene_2.Add("healed", new scenesParam{
+		sceneSickness.Add("healed", new scenesParam{
 			text = new string[]{"the sickness is cured in time."},
 			buttons = new Dictionary<string, Buttons> {
 				{"go home", new Buttons { 
@@ -175,7 +175,7 @@ public class EventsOustide {
 			}
 		});
 
-		t_scene_2.Add("death", new scenesParam {
+		sceneSickness.Add("death", new scenesParam {
 			text = new string[]{"the sickness spreads through the village.", "the days are spent with burials.", "the nights are rent with screams."},
 			onLoad = () => killVillagers(Random.Range(1, 21)),
 			buttons = new Dictionary<string, Buttons> { {"go home", new Buttons { 
@@ -184,7 +184,7 @@ public class EventsOustide {
 			}
 		});
 
-		eventSickness.scenes = t_scene_2;
+		eventSickness.scenes = sceneSickness;
 		Outside.Add (eventSickness);
 
 		//-------------------------------------------------------------
@@ -262,8 +262,8 @@ public class EventsOustide {
 		eventBeast.isAvailable = () => GameManager.Instance.activeModule == ActiveModule.Outside 
 									&& GameManager.Instance.getGame("population") > 0;
 
-		var t_scene3 = new Dictionary<string, scenesParam> ();
-		t_scene3.Add("start", new scenesParam {
+		var sceneBeast = new Dictionary<string, scenesParam> ();
+		sceneBeast.Add("start", new scenesParam {
 			text = new string[]{"a pack of snarling beasts pours out of the trees.", "the fight is short and bloody, but the beasts are repelled.", "the villagers retreat to mourn the dead."},
 			onLoad = () => killVillagers(Random.Range(1, 11)),
 			reward = new Dictionary<string, float> { {"fur", 100}, {"meat", 100}, {"teeth", 10} },
@@ -273,7 +273,7 @@ public class EventsOustide {
 							nextScene = new Dictionary<string, float>{{"end", 1f}}	} }
 				}
 		});
-		eventBeast.scenes = t_scene3;
+		eventBeast.scenes = sceneBeast;
 		Outside.Add (eventBeast);
 
 		//******************************
@@ -287,8 +287,8 @@ public class EventsOustide {
 									&& GameManager.Instance.getGame("population") > 0
 									&& GameManager.Instance.game.ContainsKey("cityCleared");
 
-		var t_scene4 = new Dictionary<string, scenesParam> ();
-		t_scene4.Add("start", new scenesParam {
+		var sceneMilitary = new Dictionary<string, scenesParam> ();
+		sceneMilitary.Add("start", new scenesParam {
 			text = new string[]{"a gunshot rings through the trees.", "well armed men charge out of the forest, firing into the crowd.", "after a skirmish they are driven away, but not without losses."},
 			onLoad = () => killVillagers(Random.Range(1, 41)),
 			reward = new Dictionary<string, float> { {"bullets", 10}, {"cured meat", 50} },
@@ -298,7 +298,7 @@ public class EventsOustide {
 						nextScene = new Dictionary<string, float>{{"end", 1f}}	} }
 			}
 		});
-		eventMilitary.scenes = t_scene4;
+		eventMilitary.scenes = sceneMilitary;
 		Outside.Add (eventMilitary);
 
 		//***************************

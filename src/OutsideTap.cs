@@ -266,12 +266,12 @@ public class OutsideTap : MonoBehaviour
     // update village income by worker
     private void updateVillageIncome() {
         foreach (string worker in _INCOME.Keys.ToList()) {
-            int num = 0;
+            int headcount = 0;
             if (worker == "gatherer")
-                num = getNumGatherers();
+                headcount = getNumGatherers();
             else if (GameManager.Instance.workers.ContainsKey(worker))
-                num = GameManager.Instance.workers[worker];
-            if (num > 0) {
+                headcount = GameManager.Instance.workers[worker];
+            if (headcount > 0) {
                 setIncome(worker);
             }
         }
@@ -291,27 +291,27 @@ public class OutsideTap : MonoBehaviour
                 delay = 2;
             }
             income._timer = new Timer(delay, true, () => {
-                int num = 0;
+                int headcount = 0;
                 if (worker == "gatherer") {
-                    num = getNumGatherers();
+                    headcount = getNumGatherers();
                 } else if (GameManager.Instance.workers.ContainsKey(worker)) {
-                    num = GameManager.Instance.workers[worker];
+                    headcount = GameManager.Instance.workers[worker];
                 }
-                if (num > 0) {
+                if (headcount > 0) {
                     bool goIncom = true;
                     Dictionary<string, float> item = new Dictionary<string, float>();
                     foreach (string itemName in income.stores.Keys) {
-                        float num1 = GameManager.Instance.getStore(itemName);
+                        float stored = GameManager.Instance.getStore(itemName);
                         // All or nothing: if any input would drop below zero for this headcount,
                         // no goods change this tick. For example, 3 tanners need 15 fur before any
                         // leather appears.
-                        if (num1 + income.stores[itemName] * num < 0) 
+                        if (stored + income.stores[itemName] * headcount < 0) 
                         {
                             goIncom = false;
                         }
                         // Amounts scale by headcount. For example, 2 hunters give +1 fur and +1
                         // meat per tick.
-                        item.Add(itemName, income.stores[itemName] * num);
+                        item.Add(itemName, income.stores[itemName] * headcount);
                     }
 
                     if (goIncom) 
@@ -466,13 +466,13 @@ public class OutsideTap : MonoBehaviour
     public void updateWorkersView() {
         updateVillageIncome();
         //gatherer
-        int num = getNumGatherers();
+        int gatherers = getNumGatherers();
         string object_name = "gatherer";
         // A row is looked up by its object name, which must equal the job key, because
         // increaseWorker and decreaseWorker read that same name back.
-        Transform transform = workerTable.transform.Find(object_name);
+        Transform row = workerTable.transform.Find(object_name);
         GameObject g;
-        if (transform == null) {
+        if (row == null) {
             g = (GameObject)Instantiate(Resources.Load("Prefabs/worker"));
             g.transform.parent        = workerTable.transform;
             g.transform.localScale    = Vector3.one;
@@ -480,7 +480,7 @@ public class OutsideTap : MonoBehaviour
 
             g.name = object_name;
             g.transform.Find("name").GetComponent<LocalText>().changeText(object_name);
-            g.transform.Find("name/num").GetComponent<UILabel>().text = num.ToString();
+            g.transform.Find("name/num").GetComponent<UILabel>().text = gatherers.ToString();
             // Gatherers have no +/- buttons, because their count is whatever population is left
             // unassigned.
             g.transform.Find("child/updown").gameObject.SetActive(false);
@@ -496,7 +496,7 @@ public class OutsideTap : MonoBehaviour
                 // only when the row is created, so it never accumulates.
                 pos.x += 110;
                 label.transform.localPosition = pos;
-                label.text = getIncomeMsg(pair.Value * num, _INCOME[object_name].delay);
+                label.text = getIncomeMsg(pair.Value * gatherers, _INCOME[object_name].delay);
                 obj.transform.parent        = table.transform;
                 obj.transform.localScale    = Vector3.one;
                 obj.transform.localPosition = Vector3.zero;
@@ -504,22 +504,22 @@ public class OutsideTap : MonoBehaviour
             table.Reposition();
         }
         else {
-            g = transform.gameObject;
-            g.transform.Find("name/num").GetComponent<UILabel>().text = num.ToString();
+            g = row.gameObject;
+            g.transform.Find("name/num").GetComponent<UILabel>().text = gatherers.ToString();
             UITable table = g.GetComponentInChildren<UITable>();
             foreach (var pair in _INCOME[object_name].stores) {
                 // Existing rows assume the job's goods are unchanged since creation; each good is
                 // found by its store name.
                 GameObject obj = table.transform.Find(pair.Key).gameObject;
                 UILabel label = obj.transform.Find("Num").GetComponent<UILabel>();
-                label.text = getIncomeMsg(pair.Value * num, _INCOME[object_name].delay);
+                label.text = getIncomeMsg(pair.Value * gatherers, _INCOME[object_name].delay);
             }
         }
         //wokers
         foreach (var key in GameManager.Instance.workers.Keys) {
-            int num1 = GameManager.Instance.workers[key];
-            transform = workerTable.transform.Find(key);
-            if (transform == null) {
+            int assigned = GameManager.Instance.workers[key];
+            row = workerTable.transform.Find(key);
+            if (row == null) {
                 g = (GameObject)Instantiate(Resources.Load("Prefabs/worker"));
                 g.transform.parent        = workerTable.transform;
                 g.transform.localScale    = Vector3.one;
@@ -527,7 +527,7 @@ public class OutsideTap : MonoBehaviour
 
                 g.name = key;
                 g.transform.Find("name").GetComponent<LocalText>().changeText(key);
-                g.transform.Find("name/num").GetComponent<UILabel>().text = num1.ToString();
+                g.transform.Find("name/num").GetComponent<UILabel>().text = assigned.ToString();
                 UITable table = g.GetComponentInChildren<UITable>();
                 foreach (var pair in _INCOME[key].stores) {
                     GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/good"));
@@ -537,7 +537,7 @@ public class OutsideTap : MonoBehaviour
                     Vector3 pos = label.transform.localPosition;
                     pos.x += 110;
                     label.transform.localPosition = pos;
-                    label.text = getIncomeMsg(pair.Value * num1, _INCOME[key].delay);
+                    label.text = getIncomeMsg(pair.Value * assigned, _INCOME[key].delay);
                     obj.transform.parent        = table.transform;
                     obj.transform.localScale    = Vector3.one;
                     obj.transform.localPosition = Vector3.zero;
@@ -545,13 +545,13 @@ public class OutsideTap : MonoBehaviour
                 table.Reposition();
             }
             else {
-                g = transform.gameObject;
-                g.transform.Find("name/num").GetComponent<UILabel>().text = num1.ToString();
+                g = row.gameObject;
+                g.transform.Find("name/num").GetComponent<UILabel>().text = assigned.ToString();
                 UITable table = g.GetComponentInChildren<UITable>();
                 foreach (var pair in _INCOME[key].stores) {
                     GameObject obj = table.transform.Find(pair.Key).gameObject;
                     UILabel label = obj.transform.Find("Num").GetComponent<UILabel>();
-                    label.text = getIncomeMsg(pair.Value * num1, _INCOME[key].delay);
+                    label.text = getIncomeMsg(pair.Value * assigned, _INCOME[key].delay);
                 }
             }
             // Keeps the +/- control as the last child so the row's table lays it out after the
@@ -567,11 +567,11 @@ public class OutsideTap : MonoBehaviour
             down.message = "decreaseWorker";
 
             // "+" is disabled when no one is free to assign, and "-" when the job has nobody.
-            if (num == 0)
+            if (gatherers == 0)
                 up.setDisable(true);
             else 
                 up.setDisable(false);
-            if (num1 == 0)
+            if (assigned == 0)
                 down.setDisable(true);
             else
                 down.setDisable(false);

@@ -229,9 +229,9 @@ public class PathTap : MonoBehaviour
 						weight.transform.GetComponent<LocalText>().changeText(weight.name);
 						weight.transform.Find("Num").GetComponent<UILabel>().text = getWeight(o).ToString();
 
-						GameObject item2 = slot.transform.Find("child/available").gameObject;
-						item2.transform.GetComponent<LocalText>().changeText(item2.name);
-						item2.transform.Find("Num").GetComponent<UILabel>().text = (avail - curr).ToString();
+						GameObject available = slot.transform.Find("child/available").gameObject;
+						available.transform.GetComponent<LocalText>().changeText(available.name);
+						available.transform.Find("Num").GetComponent<UILabel>().text = (avail - curr).ToString();
 					} else {
 						slot = t.gameObject;
 						slot.transform.Find ("name/num").GetComponent<UILabel>().text = curr.ToString();
@@ -240,32 +240,32 @@ public class PathTap : MonoBehaviour
 						weight.transform.GetComponent<LocalText>().changeText(weight.name);
 						weight.transform.Find("Num").GetComponent<UILabel>().text = getWeight(o).ToString();
 						
-						GameObject item2 = slot.transform.Find("child/available").gameObject;
-						item2.transform.GetComponent<LocalText>().changeText(item2.name);
-						item2.transform.Find("Num").GetComponent<UILabel>().text = (avail - curr).ToString();
+						GameObject available = slot.transform.Find("child/available").gameObject;
+						available.transform.GetComponent<LocalText>().changeText(available.name);
+						available.transform.Find("Num").GetComponent<UILabel>().text = (avail - curr).ToString();
 					}
 				
 
-					SpongeBtn s = slot.transform.Find("child/updown/+").GetComponent<SpongeBtn>();
-					s.target = gameObject;
-					s.message = "increaseSupply";
+					SpongeBtn up = slot.transform.Find("child/updown/+").GetComponent<SpongeBtn>();
+					up.target = gameObject;
+					up.message = "increaseSupply";
 					
-					SpongeBtn s2 = slot.transform.Find("child/updown/-").GetComponent<SpongeBtn>();
-					s2.target = gameObject;
-					s2.message = "decreaseSupply";
+					SpongeBtn down = slot.transform.Find("child/updown/-").GetComponent<SpongeBtn>();
+					down.target = gameObject;
+					down.message = "decreaseSupply";
 
 					// The plus button is disabled once everything in store is packed or a single
 					// unit would not fit in the remaining space.
 					if (curr >= avail || getWeight(o) > freeSpace) {
-						s.setDisable(true);
+						up.setDisable(true);
 					} else {
-						s.setDisable(false);
+						up.setDisable(false);
 					}
 
 					if (curr == 0) {
-						s2.setDisable(true);
+						down.setDisable(true);
 					} else {
-						s2.setDisable(false);
+						down.setDisable(false);
 					}
 				} else {
 					// Rows for items that ran out are removed, so the table lists only items in
