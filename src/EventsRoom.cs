@@ -93,10 +93,10 @@ public class EventsRoom {
 			// Chance tables are written as percent over 100, giving 0.3 and 1.0. In every table in
 			// this file the values rise in listed order and the last is 1.0. Keep that shape when
 			// adding outcomes, and keep each name equal to a scene key added below.
-			noisesinvestigateButton.nextScene = new Dictionary<string, float>() {{"stuff", (float)(30.0 / 100)}, {"nothing", (float)(100.0 / 100)}};
+			noisesinvestigateButton.nextScene = new Dictionary<string, float>() {{"stuff", 0.3f}, {"nothing", 1f}};
 			noisesButtons.Add("investigate", noisesinvestigateButton);
 			Buttons noisesignoreButton = new Buttons();
-			noisesignoreButton.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+			noisesignoreButton.nextScene = new Dictionary<string, float>() {{"end", 1f}};
 			noisesButtons.Add("ignore them", noisesignoreButton);
 			
 			noisesStart.buttons = noisesButtons;
@@ -107,7 +107,7 @@ public class EventsRoom {
 			noises_out_end.text = new string[] {"vague shapes move, just out of sight.", "the sounds stop."};
 			Dictionary<string, Buttons> noises_out_end_buttons = new Dictionary<string, Buttons>();
 			Buttons noises_out_end_buttons_end = new Buttons();
-			noises_out_end_buttons_end.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+			noises_out_end_buttons_end.nextScene = new Dictionary<string, float>() {{"end", 1f}};
 			noises_out_end_buttons.Add("go back inside", noises_out_end_buttons_end);
 			noises_out_end.buttons = noises_out_end_buttons;
 			// Scene keys must match the nextScene names exactly ("nothing", "stuff").
@@ -122,7 +122,7 @@ public class EventsRoom {
 			noisesStuff.text = new string[] {"a bundle of sticks lies just beyond the threshold, wrapped in coarse furs.", "the night is silent."};
 			Dictionary<string, Buttons> noisesOutButtons = new Dictionary<string, Buttons>();
 			Buttons noisesBack = new Buttons();
-			noisesBack.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+			noisesBack.nextScene = new Dictionary<string, float>() {{"end", 1f}};
 			noisesOutButtons.Add("go back inside", noisesBack);
 			
 			noisesStuff.buttons = noisesOutButtons;
@@ -149,10 +149,10 @@ public class EventsRoom {
 			Dictionary<string, Buttons> noisesInsideButtons = new Dictionary<string, Buttons>();
 			Buttons insideScalesButton = new Buttons();
 			// Cut-offs are 0.5, 0.8 and 1.0, the same table the beggar's gifts use.
-			insideScalesButton.nextScene = new Dictionary<string, float>() {{"scales", (float)(50.0 / 100)}, {"teeth", (float)(80.0 / 100)}, {"cloth", (float)(100.0 / 100)}};
+			insideScalesButton.nextScene = new Dictionary<string, float>() {{"scales", 0.5f}, {"teeth", 0.8f}, {"cloth", 1f}};
 			noisesInsideButtons.Add("investigate", insideScalesButton);
 			Buttons noisesInsideIgnoreButton = new Buttons();
-			noisesInsideIgnoreButton.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+			noisesInsideIgnoreButton.nextScene = new Dictionary<string, float>() {{"end", 1f}};
 			noisesInsideButtons.Add("ignore them", noisesInsideIgnoreButton);
 			noisesInsideStart.buttons = noisesInsideButtons;
 			noisesInsideScene.Add("start", noisesInsideStart);
@@ -180,7 +180,7 @@ public class EventsRoom {
 			inside_scales.text = new string[] {"some wood is missing.", "the ground is littered with small scales"};
 			Dictionary<string, Buttons> inside_scales_buttons = new Dictionary<string, Buttons>();
 			Buttons inside_scales_buttons_leave = new Buttons();
-			inside_scales_buttons_leave.nextScene = new Dictionary<string, float> () {{"end", (float)(100.0 / 100)}};
+			inside_scales_buttons_leave.nextScene = new Dictionary<string, float> () {{"end", 1f}};
 			inside_scales_buttons.Add("leave", inside_scales_buttons_leave);
 			inside_scales.buttons = inside_scales_buttons;
 			noisesInsideScene.Add("scales", inside_scales);
@@ -203,7 +203,7 @@ public class EventsRoom {
 			inside_teeth.text = new string[] {"some wood is missing.", "the ground is littered with small teeth"};
 			Dictionary<string, Buttons> inside_teeth_buttons = new Dictionary<string, Buttons>();
 			Buttons inside_teeth_buttons_leave = new Buttons();
-			inside_teeth_buttons_leave.nextScene = new Dictionary<string, float> () {{"end", (float)(100.0 / 100)}};
+			inside_teeth_buttons_leave.nextScene = new Dictionary<string, float> () {{"end", 1f}};
 			inside_teeth_buttons.Add("leave", inside_teeth_buttons_leave);
 			inside_teeth.buttons = inside_teeth_buttons;
 			noisesInsideScene.Add("teeth", inside_teeth);
@@ -225,7 +225,7 @@ public class EventsRoom {
 			inside_cloth.text = new string[] {"some wood is missing.", "the ground is littered with scraps of cloth"};
 			Dictionary<string, Buttons> inside_cloth_buttons = new Dictionary<string, Buttons>();
 			Buttons inside_cloth_buttons_leave = new Buttons();
-			inside_cloth_buttons_leave.nextScene = new Dictionary<string, float> () {{"end", (float)(100.0 / 100)}};
+			inside_cloth_buttons_leave.nextScene = new Dictionary<string, float> () {{"end", 1f}};
 			inside_cloth_buttons.Add("leave", inside_cloth_buttons_leave);
 			inside_cloth.buttons = inside_cloth_buttons;
 			noisesInsideScene.Add("cloth", inside_cloth);
@@ -252,15 +252,15 @@ public class EventsRoom {
 			beggar50sButton.cost = new Dictionary<string, float>() {{"fur", 50}};
 			// Both gifts lead to the same outcome table, and the outcome scenes give a fixed 20.
 			// The amount given changes only the cost, not the reward.
-			beggar50sButton.nextScene = new Dictionary<string, float>() {{"scales", (float)(50.0 / 100)}, {"teeth", (float)(80.0 / 100)}, {"cloth", (float)(100.0 / 100)}};
+			beggar50sButton.nextScene = new Dictionary<string, float>() {{"scales", 0.5f}, {"teeth", 0.8f}, {"cloth", 1f}};
 			beggarButtons.Add("give 50", beggar50sButton);
 			Buttons beggar100sButton = new Buttons();
 			beggar100sButton.cost = new Dictionary<string, float>() {{"fur", 100}};
 			// Same table as "give 50"; edit both together.
-			beggar100sButton.nextScene = new Dictionary<string, float>() {{"scales", (float)(50.0 / 100)}, {"teeth", (float)(80.0 / 100)}, {"cloth", (float)(100.0 / 100)}};
+			beggar100sButton.nextScene = new Dictionary<string, float>() {{"scales", 0.5f}, {"teeth", 0.8f}, {"cloth", 1f}};
 			beggarButtons.Add("give 100", beggar100sButton);
 			Buttons beggarturnawayButton = new Buttons();
-			beggarturnawayButton.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+			beggarturnawayButton.nextScene = new Dictionary<string, float>() {{"end", 1f}};
 			beggarButtons.Add("turn him away", beggarturnawayButton);
 			
 			beggarStart.buttons = beggarButtons;
@@ -273,7 +273,7 @@ public class EventsRoom {
 			beggar_scales.text = new string[] {"the beggar expresses his thanks.", "leaves a pile of small scales behind."};
 			Dictionary<string, Buttons> beggar_scales_buttons = new Dictionary<string, Buttons>();
 			Buttons beggar_scales_buttons_goodbye = new Buttons();
-			beggar_scales_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", (float)(100.0 / 100)}};
+			beggar_scales_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", 1f}};
 			beggar_scales_buttons.Add("say goodbye", beggar_scales_buttons_goodbye);
 			beggar_scales.buttons = beggar_scales_buttons;
 			beggarScene.Add("scales", beggar_scales);
@@ -283,7 +283,7 @@ public class EventsRoom {
 			beggar_teeth.text = new string[] {"the beggar expresses his thanks.", "leaves a pile of small teeth behind."};
 			Dictionary<string, Buttons> beggar_teeth_buttons = new Dictionary<string, Buttons>();
 			Buttons beggar_teeth_buttons_goodbye = new Buttons();
-			beggar_teeth_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", (float)(100.0 / 100)}};
+			beggar_teeth_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", 1f}};
 			beggar_teeth_buttons.Add("say goodbye", beggar_teeth_buttons_goodbye);
 			beggar_teeth.buttons = beggar_teeth_buttons;
 			beggarScene.Add("teeth", beggar_teeth);
@@ -293,7 +293,7 @@ public class EventsRoom {
 			beggar_cloth.text = new string[] {"the beggar expresses his thanks.", "leaves some scraps of cloth behind."};
 			Dictionary<string, Buttons> beggar_cloth_buttons = new Dictionary<string, Buttons>();
 			Buttons beggar_cloth_buttons_goodbye = new Buttons();
-			beggar_cloth_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", (float)(100.0 / 100)}};
+			beggar_cloth_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", 1f}};
 			beggar_cloth_buttons.Add("say goodbye", beggar_cloth_buttons_goodbye);
 			beggar_cloth.buttons = beggar_cloth_buttons;
 			beggarScene.Add("cloth", beggar_cloth);
@@ -328,7 +328,7 @@ public class EventsRoom {
 			woodgamblerWood500Button.nextScene = new Dictionary<string, float>() {{"500wood", 1}};
 			woodGamblerButtons.Add("give 500", woodgamblerWood500Button);
 			Buttons woodgamblerTurnawayButton = new Buttons();
-			woodgamblerTurnawayButton.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+			woodgamblerTurnawayButton.nextScene = new Dictionary<string, float>() {{"end", 1f}};
 			woodGamblerButtons.Add("turn him away", woodgamblerTurnawayButton);
 			
 			woodGamblerStart.buttons = woodGamblerButtons;
@@ -353,7 +353,7 @@ public class EventsRoom {
 			woodgambler_100wood.text = new string[] {"the wanderer leaves, cart loaded with wood"};
 			Dictionary<string, Buttons> woodgambler_100wood_buttons = new Dictionary<string, Buttons>();
 			Buttons woodgambler_100wood_buttons_goodbye = new Buttons();
-			woodgambler_100wood_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", (float)(100.0 / 100)}};
+			woodgambler_100wood_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", 1f}};
 			woodgambler_100wood_buttons.Add("say goodbye", woodgambler_100wood_buttons_goodbye);
 			woodgambler_100wood.buttons = woodgambler_100wood_buttons;
 			woodGamblerScene.Add("100wood", woodgambler_100wood);
@@ -372,7 +372,7 @@ public class EventsRoom {
 			woodgambler_500wood.text = new string[] {"the wanderer leaves, cart loaded with wood"};
 			Dictionary<string, Buttons> woodgambler_500wood_buttons = new Dictionary<string, Buttons>();
 			Buttons woodgambler_500wood_buttons_goodbye = new Buttons();
-			woodgambler_500wood_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", (float)(100.0 / 100)}};
+			woodgambler_500wood_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", 1f}};
 			woodgambler_500wood_buttons.Add("say goodbye", woodgambler_500wood_buttons_goodbye);
 			woodgambler_500wood.buttons = woodgambler_500wood_buttons;
 			woodGamblerScene.Add("500wood", woodgambler_500wood);
@@ -404,7 +404,7 @@ public class EventsRoom {
 			furgamblerFur500Button.nextScene = new Dictionary<string, float>() {{"500fur", 1}};
 			furGamblerButtons.Add("give 500", furgamblerFur500Button);
 			Buttons furgamblerTurnawayButton = new Buttons();
-			furgamblerTurnawayButton.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+			furgamblerTurnawayButton.nextScene = new Dictionary<string, float>() {{"end", 1f}};
 			furGamblerButtons.Add("turn her away", furgamblerTurnawayButton);
 			
 			furGamblerStart.buttons = furGamblerButtons;
@@ -424,7 +424,7 @@ public class EventsRoom {
 			furgambler_100fur.text = new string[] {"the wanderer leaves, cart loaded with furs"};
 			Dictionary<string, Buttons> furgambler_100fur_buttons = new Dictionary<string, Buttons>();
 			Buttons furgambler_100fur_buttons_goodbye = new Buttons();
-			furgambler_100fur_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", (float)(100.0 / 100)}};
+			furgambler_100fur_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", 1f}};
 			furgambler_100fur_buttons.Add("say goodbye", furgambler_100fur_buttons_goodbye);
 			furgambler_100fur.buttons = furgambler_100fur_buttons;
 			furGamblerScene.Add("100fur", furgambler_100fur);
@@ -442,7 +442,7 @@ public class EventsRoom {
 			furgambler_500fur.text = new string[] {"the wanderer leaves, cart loaded with furs"};
 			Dictionary<string, Buttons> furgambler_500fur_buttons = new Dictionary<string, Buttons>();
 			Buttons furgambler_500fur_buttons_goodbye = new Buttons();
-			furgambler_500fur_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", (float)(100.0 / 100)}};
+			furgambler_500fur_buttons_goodbye.nextScene = new Dictionary<string, float> () {{"end", 1f}};
 			furgambler_500fur_buttons.Add("say goodbye", furgambler_500fur_buttons_goodbye);
 			furgambler_500fur.buttons = furgambler_500fur_buttons;
 			furGamblerScene.Add("500fur", furgambler_500fur);
@@ -483,7 +483,7 @@ public class EventsRoom {
 			};
 			TheScoutStartbuttons.Add("learn scouting", scoutButton);
 			Buttons TheScoutGoodbye = new Buttons();
-			TheScoutGoodbye.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+			TheScoutGoodbye.nextScene = new Dictionary<string, float>() {{"end", 1f}};
 			TheScoutStartbuttons.Add("say goodbye", TheScoutGoodbye);
 			TheScoutStart.buttons = TheScoutStartbuttons;
 			TheScoutScene.Add("start", TheScoutStart);
@@ -505,10 +505,10 @@ public class EventsRoom {
       Buttons MasterAgree = new Buttons();
       // The cost mixes food, fur and a single torch; all three must be affordable.
       MasterAgree.cost = new Dictionary<string, float> {{"cured meat", 100}, {"fur", 100}, {"torch", 1}};
-      MasterAgree.nextScene = new Dictionary<string, float>() {{"agree", (float)(100.0 / 100)}};
+      MasterAgree.nextScene = new Dictionary<string, float>() {{"agree", 1f}};
       TheMasterButtons.Add("agree", MasterAgree);
       Buttons MasterDisagree = new Buttons();
-      MasterDisagree.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+      MasterDisagree.nextScene = new Dictionary<string, float>() {{"end", 1f}};
       TheMasterButtons.Add("turn him away", MasterDisagree);
       TheMasterStart.buttons = TheMasterButtons;
       TheMasterScene.Add("start", TheMasterStart);
@@ -524,7 +524,7 @@ public class EventsRoom {
       MasterEvasion.onChoose = delegate {
         GameManager.Instance.addPerk("evasive");
       };
-      MasterEvasion.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+      MasterEvasion.nextScene = new Dictionary<string, float>() {{"end", 1f}};
       TheMasterChoices.Add("evasion", MasterEvasion);
       Buttons MasterPrecision = new Buttons();
       MasterPrecision.available = delegate {
@@ -533,7 +533,7 @@ public class EventsRoom {
       MasterPrecision.onChoose = delegate {
         GameManager.Instance.addPerk("precise");
       };
-      MasterPrecision.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+      MasterPrecision.nextScene = new Dictionary<string, float>() {{"end", 1f}};
       TheMasterChoices.Add("precision", MasterPrecision);
       Buttons MasterForce = new Buttons();
       MasterForce.available = delegate {
@@ -542,12 +542,12 @@ public class EventsRoom {
       MasterForce.onChoose = delegate {
         GameManager.Instance.addPerk("barbarian");
       };
-      MasterForce.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+      MasterForce.nextScene = new Dictionary<string, float>() {{"end", 1f}};
       TheMasterChoices.Add("force", MasterForce);
       // Always offered, with no condition. This leaves the scene a way out even when all three
       // perks are already owned.
       Buttons MasterNothing = new Buttons();
-      MasterNothing.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+      MasterNothing.nextScene = new Dictionary<string, float>() {{"end", 1f}};
       TheMasterChoices.Add("nothing", MasterNothing);
       
       TheMasterAgree.buttons = TheMasterChoices;
@@ -574,10 +574,10 @@ public class EventsRoom {
       SickManMedicine.notification = "the man swallows the medicine eagerly";
       // Cut-offs are 0.1, 0.3, 0.5 and 1.0 in that order. Each name must match a scene key added
       // below.
-      SickManMedicine.nextScene = new Dictionary<string, float>() {{"alloy", (float)(10.0 / 100)}, {"cells", (float)(30.0 / 100)}, {"scales", (float)(50.0 / 100)}, {"nothing", (float)(100.0 / 100)}};
+      SickManMedicine.nextScene = new Dictionary<string, float>() {{"alloy", 0.1f}, {"cells", 0.3f}, {"scales", 0.5f}, {"nothing", 1f}};
       SickManButtons.Add("give 1 medicine", SickManMedicine);
       Buttons SickManGoodbye = new Buttons();
-      SickManGoodbye.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+      SickManGoodbye.nextScene = new Dictionary<string, float>() {{"end", 1f}};
       SickManButtons.Add("tell him to leave", SickManGoodbye);
       SickManStart.buttons = SickManButtons;
       SickManScene.Add("start", SickManStart);
@@ -591,7 +591,7 @@ public class EventsRoom {
       SickManAlloy.text = new string[] {"the man is thankful.", "he leaves a reward.", "some weird metal he picked up on his travels."};
       Dictionary<string, Buttons> SickManAlloyChoices = new Dictionary<string, Buttons>();
       Buttons SickManAlloyGoodbye = new Buttons();
-      SickManAlloyGoodbye.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+      SickManAlloyGoodbye.nextScene = new Dictionary<string, float>() {{"end", 1f}};
       SickManAlloyChoices.Add("say goodbye", SickManAlloyGoodbye);
       SickManAlloy.buttons = SickManAlloyChoices;
 		    SickManScene.Add("alloy", SickManAlloy);
@@ -603,7 +603,7 @@ public class EventsRoom {
       SickManCells.text = new string[] {"the man is thankful.", "he leaves a reward.", "some weird glowing boxes he picked up on his travels."};
       Dictionary<string, Buttons> SickManCellsChoices = new Dictionary<string, Buttons>();
       Buttons SickManCellsGoodbye = new Buttons();
-      SickManCellsGoodbye.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+      SickManCellsGoodbye.nextScene = new Dictionary<string, float>() {{"end", 1f}};
       SickManCellsChoices.Add("say goodbye", SickManCellsGoodbye);
       SickManCells.buttons = SickManCellsChoices;
 		    SickManScene.Add("cells", SickManCells);
@@ -617,7 +617,7 @@ public class EventsRoom {
       SickManScales.text = new string[] {"the man is thankful.", "he leaves a reward.", "all he has are some scales."};
       Dictionary<string, Buttons> SickManScalesChoices = new Dictionary<string, Buttons>();
       Buttons SickManScalesGoodbye = new Buttons();
-      SickManScalesGoodbye.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+      SickManScalesGoodbye.nextScene = new Dictionary<string, float>() {{"end", 1f}};
       SickManScalesChoices.Add("say goodbye", SickManScalesGoodbye);
       SickManScales.buttons = SickManScalesChoices;
 		    SickManScene.Add("scales", SickManScales);
@@ -626,7 +626,7 @@ public class EventsRoom {
       SickManNothing.text = new string[] {"the man expresses his thanks and hobbles off."};
       Dictionary<string, Buttons> SickManNothingChoices = new Dictionary<string, Buttons>();
       Buttons SickManNothingGoodbye = new Buttons();
-      SickManNothingGoodbye.nextScene = new Dictionary<string, float>() {{"end", (float)(100.0 / 100)}};
+      SickManNothingGoodbye.nextScene = new Dictionary<string, float>() {{"end", 1f}};
       SickManNothingChoices.Add("say goodbye", SickManNothingGoodbye);
       SickManNothing.buttons = SickManNothingChoices;
 		    SickManScene.Add("nothing", SickManNothing);
