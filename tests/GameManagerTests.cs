@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The rules GameManager and Timer carry for the jobs (issue 3), in process on a fresh save.
+// The rules GameManager and Timer carry for the jobs, in process on a fresh save.
 public class GameManagerTests
 {
     // A program start on the save: everything of the last run is gone but the prefs file.

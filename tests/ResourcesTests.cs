@@ -7,7 +7,7 @@ public class StageProbe : World
     public int Loaded => Encounters.Count + Setpieces.Count;
 }
 
-// Every prefab and every stage's three files load through the stand-in and the game's own parsers (issue 4).
+// Every prefab and every stage's three files load through the stand-in and the game's own parsers.
 public class ResourcesTests
 {
     static readonly string[] Prefabs = { "eventBtn", "eventlog", "invenitem", "good", "supply", "coolBtn", "YesNoPopUp",
