@@ -623,7 +623,7 @@ public class GameScene : MonoBehaviour
                             if (baited > 0)
                             {
                                 child.transform.Find("Title").GetComponent<LocalText>().changeText("baited trap");
-                                num.SetInitNum(bait > trap ? (int)trap : (int)bait);
+                                num.SetInitNum((int)baited);
                             }
                             else child.transform.Find("Title").GetComponent<LocalText>().changeText(key);
                         }
